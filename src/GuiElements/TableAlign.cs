@@ -1,0 +1,11 @@
+using System;
+
+namespace Hackwork.GuiElements {
+    /// <summary>
+    /// Alignment of table content.
+    /// </summary>
+    [Serializable]
+    enum TableAlign {
+        Left, Right, Center
+    }
+}
