@@ -45,6 +45,16 @@ namespace Hackwork {
         bool mActive;
 
         /// <summary>
+        /// Named Z-layers. Lower layers are asked first: PriorityHigh comes before the camera (0),
+        /// PriorityAlmostHigh after nodes and the status bar (1), PriorityLow after everything else.
+        /// </summary>
+        public static class Priority {
+            public const int PriorityHigh = -1;
+            public const int PriorityAlmostHigh = 2;
+            public const int PriorityLow = 3;
+        }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         public InputManager() {
@@ -105,7 +115,7 @@ namespace Hackwork {
         /// </summary>
         /// <param name="r">Reveiver object</param>
         /// <param name="layer">Z-Layer of this receiver</param>
-        public void AddKeyboardReceiver(IKeyboardReceiver r, int layer) {
+        public void AddKeyboardReceiver(IKeyboardReceiver r, int layer = 0) {
             KeyboardWrapper kw = new KeyboardWrapper(r, layer);
             if (mKeyboardReceivers.Count == 0) {
                 mKeyboardReceivers.Add(kw);
@@ -440,7 +450,12 @@ namespace Hackwork {
         /// <summary>
         /// The mouse wheel has been used
         /// </summary>
-        MouseScrollWheel
+        MouseScrollWheel,
+
+        /// <summary>
+        /// The mouse has been moved
+        /// </summary>
+        MouseMove
     };
 
     /// <summary>

@@ -158,7 +158,7 @@ namespace Hackwork.GameObjects
                         {
                             rating += 5;
                         }
-                        else if (n.Type == NodeType.Workstation)
+                        else if (n.Type == NodeType.Desktop)
                         {
                             ++rating;
                         }

@@ -1,7 +1,6 @@
 namespace Hackwork.GameObjects
 {
-    using Hackwork.Gameplay;
-    using Hackwork.Screens;
+    using global::Hackwork.Screens;
     using Microsoft.Xna.Framework;
     using System;
 
@@ -37,7 +36,7 @@ namespace Hackwork.GameObjects
             get
             {
                 // Empty text with 0f; the step only sets the win flag for the logic provider.
-                return new InstructionStep("", 0f, 10000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("", 0f, 10000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.IsGoalAchieved = true;
                 }), null, null, null, null, true);
             }
@@ -50,7 +49,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("", 0f, 10000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("", 0f, 10000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.HasPlayerLost = true;
                 }), null, null, null, null, true);
             }
@@ -60,11 +59,11 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Welcome to the first Hackwork campaign! This is how the basic map looks like. In the center you can see your own computer. All the other machines represent the rest of the Internet In the first mission that you will be assigned shortly, you will learn the basics of the game.", 20f, 46000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("Welcome to the first Hackwork campaign! This is how the basic map looks like. In the center you can see your own computer. All the other machines represent the rest of the Internet In the first mission that you will be assigned shortly, you will learn the basics of the game.", 20f, 46000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // The same -30f zoom is used in Campaign2Intro1 and as the JumpToNode argument
                     // in the third campaign.
                     p.GameScreen.Camera.Zoom(-30f);
-                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Needs at least one entry in PlayerBases; indexing an empty list throws.
                     p.FlyAroundNode(p.GameScreen.PlayerBases[0]);
                 }), null, null, null, true);
@@ -161,7 +160,7 @@ namespace Hackwork.GameObjects
             {
                 // 0xafc8 is 45000. This is the only step here that passes false as the last
                 // argument.
-                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe have a mission for you, newbie. Head over to the second campaign to get your first assignment.", 20f, 0xafc8L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe have a mission for you, newbie. Head over to the second campaign to get your first assignment.", 20f, 0xafc8L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign1Anonymous1", 0f, 0f);
                 }), null, null, "Textures/anonymous", "Anonymous", false);
             }
@@ -172,7 +171,7 @@ namespace Hackwork.GameObjects
             get
             {
                 // Zooms out and starts the voice line in one delegate, so both happen together.
-                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe want you to join our legion. But first, you have to prove yourself.", 20f, 0x7530L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe want you to join our legion. But first, you have to prove yourself.", 20f, 0x7530L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.GameScreen.Camera.Zoom(-30f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Intro1", 0f, 0f);
                 }), null, null, "Textures/anonymous", "Anonymous", true);
@@ -185,7 +184,7 @@ namespace Hackwork.GameObjects
             {
                 // Empty text and the same 4000 as the FlyTo duration below, so this step carries
                 // only the camera move; if one is changed, the other may need to follow.
-                return new InstructionStep("", 20f, 4000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("", 20f, 4000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Reads p.TargetNode, so the target must be set before this step is built into
                     // a run; every later step that uses TargetNode relies on the same thing.
                     p.GameScreen.Camera.FlyTo(p.TargetNode.Position, 4000.0, 20f);
@@ -197,9 +196,9 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("This will be your first real target. We've decided to submit an application to the Ubuntu App Showdown. Chances for winning are pretty bad. So it's your job to \"fine tune\" our votes and make us win.", 20f, 60000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("This will be your first real target. We've decided to submit an application to the Ubuntu App Showdown. Chances for winning are pretty bad. So it's your job to \"fine tune\" our votes and make us win.", 20f, 60000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Intro3", 0f, 0f);
-                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.FlyAroundNode(p.TargetNode);
                 }), null, "Textures/anonymous", "Anonymous", true);
             }
@@ -209,7 +208,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Now get ready to hack. Let's see if you can do that. We could really use that new bunch of machines...", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("Now get ready to hack. Let's see if you can do that. We could really use that new bunch of machines...", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Flies back to the first player base over the same 4000.0 and 20f that
                     // Campaign2Intro2 uses to reach the target.
                     p.GameScreen.Camera.FlyTo(p.GameScreen.PlayerBases[0].Position, 4000.0, 20f);
@@ -222,7 +221,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Oh well.. Security seems to be a lot better here than I expected. I don't expect you to beat that. But if you want to try it anyway, you need to gather a huge army and try to establish many connections to the target so you can attack with as many viruses as possible at the same time. Also, the Virus-Booster skill can be helpful here...", 20f, 60000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("Oh well.. Security seems to be a lot better here than I expected. I don't expect you to beat that. But if you want to try it anyway, you need to gather a huge army and try to establish many connections to the target so you can attack with as many viruses as possible at the same time. Also, the Virus-Booster skill can be helpful here...", 20f, 60000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Intro5", 0f, 0f);
                 }), null, null, "Textures/anonymous", "Anonymous", true);
             }
@@ -232,9 +231,9 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Good job, sir. Now we will surely win!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("Good job, sir. Now we will surely win!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Outro1", 0f, 0f);
-                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.FlyAroundNode(p.TargetNode);
                 }), null, "Textures/anonymous", "Anonymous", true);
             }
@@ -246,12 +245,12 @@ namespace Hackwork.GameObjects
             {
                 // The {0} placeholder is not filled here; whoever shows this text has to format
                 // it, for instance with RandomUscParticipant().
-                return new InstructionStep("Looks like we were not the only ones who had that idea... The guys from {0} are trying the same strategy!There is only one option to rule them out: Hack their machines!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("Looks like we were not the only ones who had that idea... The guys from {0} are trying the same strategy!There is only one option to rule them out: Hack their machines!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Unlike the FlyTo used in the second campaign, this moves the camera to the
                     // target with JumpToNode at -30f before the fly-around.
                     p.JumpToNode(p.TargetNode, -30f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign3Intro1", 0f, 0f);
-                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.FlyAroundNode(p.TargetNode);
                 }), null, "Textures/anonymous", "Anonymous", true);
             }
@@ -261,7 +260,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("We have to win that contest!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("We have to win that contest!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Same return flight to PlayerBases[0] as Campaign2Intro4.
                     p.GameScreen.Camera.FlyTo(p.GameScreen.PlayerBases[0].Position, 4000.0, 20f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign3Intro2", 0f, 0f);
@@ -273,10 +272,10 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Excellent. Now the others have no chance and Hackwork will definitely win the contest...", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                return new InstructionStep("Excellent. Now the others have no chance and Hackwork will definitely win the contest...", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.JumpToNode(p.TargetNode, -30f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign3Outro1", 0f, 0f);
-                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider<GameScreen> p) {
+                }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.FlyAroundNode(p.TargetNode);
                 }), null, "Textures/anonymous", "Anonymous", true);
             }

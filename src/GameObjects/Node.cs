@@ -229,7 +229,7 @@ namespace Hackwork.GameObjects
             Node n = new Node(h, s);
             n.Init(NodeType.Desktop, OsType.Windows, coords);
             n.LoadContent();
-            n.NodeName = Dns.GetHostName();
+            n.NodeName = h.GameSettings.mPrivacyMode || h.BenchmarkMode ? "localhost" : Dns.GetHostName();
             n.Connectivity = 5;
             // updateStats is false so the owner count is not doubled with the block below, which
             // counts the player once.
@@ -1108,7 +1108,7 @@ namespace Hackwork.GameObjects
                 false,
                 Hackwork.GraphicsDevice.DisplayMode.Format,
                 DepthFormat.Depth24,
-                1,
+                0,
                 RenderTargetUsage.DiscardContents);
             Hackwork.GraphicsDevice.SetRenderTarget(mRenderTarget);
             Hackwork.GraphicsDevice.Clear(Color.Transparent);

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Hackwork.Screens;
-using GeoLib;
 using Wintellect.PowerCollections;
 
 namespace Hackwork.GameObjects

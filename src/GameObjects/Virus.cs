@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Hackwork.Cameras;
-using Hackwork.GameObjects.Effects;
 using Hackwork.Screens;
-using Hackwork.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -59,7 +59,7 @@ namespace Hackwork.GameObjects
                 Pair<Node, float> closest_node = GameScreen.Graph.GetClosestGameNode(planepos);
                 // A click counts only within 50 units of a node the human player owns. A miss
                 // still consumes the click but keeps the skill armed and its charge.
-                if (closest_node.Second > 50 || closest_node.First.Owner != OsType.Human)
+                if (closest_node.Second > 50 || closest_node.First.Owner != 0)
                 {
                     TargetMissed();
                     return true;

@@ -182,7 +182,7 @@ namespace Hackwork.GameObjects
             attackingVirus.RollTo(middle);
             // The attacker is forced visible when the last taken defender belongs to the local
             // player.
-            if (attackedVirus != null && attackedVirus.VirusOwner == Player.Me)
+            if (attackedVirus != null && attackedVirus.VirusOwner == 0)
                 attackingVirus.ForceDraw = true;
 
             AnimateVirusesToNewPosition(OsType.Apple);

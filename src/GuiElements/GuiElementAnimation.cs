@@ -1,7 +1,7 @@
 namespace Hackwork.GuiElements
 {
     using System;
-    using Hackwork.Screens;
+    using global::Hackwork.Screens;
     using Microsoft.Xna.Framework;
 
     /// <summary>

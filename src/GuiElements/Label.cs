@@ -2,7 +2,7 @@ namespace Hackwork.GuiElements
 {
     using System;
     using System.Collections.Generic;
-    using Hackwork.Screens;
+    using global::Hackwork.Screens;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 

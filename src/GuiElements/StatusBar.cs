@@ -4,7 +4,7 @@ namespace Hackwork.GuiElements
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
-    using Hackwork.Screens;
+    using global::Hackwork.Screens;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
@@ -77,7 +77,7 @@ namespace Hackwork.GuiElements
             {
                 return mButtons[1].Position;
             }
-            else if (s.GetType() == typeof(RefactoringSkill))
+            else if (s.GetType() == typeof(ZeroDayExploitSkill))
             {
                 return mButtons[2].Position;
             }

@@ -634,6 +634,7 @@ namespace Hackwork.Screens
                 Directory.CreateDirectory(root);
                 FileStream streamread = File.Open(savegame, FileMode.Open, FileAccess.Read);
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.SurrogateSelector = new SerializationSurrogates();
                 GameScreen gs = (GameScreen)formatter.Deserialize(streamread);
                 streamread.Close();
                 if (!gs.Unserialized(h))
@@ -658,6 +659,7 @@ namespace Hackwork.Screens
                     File.Delete(savegame);
                 MemoryStream streammemory = new MemoryStream();
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.SurrogateSelector = new SerializationSurrogates();
                 formatter.Serialize(streammemory, screen);
                 FileStream streamwrite = new FileStream(savegame, FileMode.Create);
                 byte[] data = streammemory.ToArray();

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Hackwork.GuiElements;
+using Hackwork.Screens;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Hackwork.Tests
+{
+    /// <summary>
+    /// Starts the real game for a test, with APPDATA in a folder of the test's own, and reaches into its screen stack.
+    /// </summary>
+    static class TestGame
+    {
+        /// <summary>
+        /// A new empty folder to serve as APPDATA.
+        /// </summary>
+        public static string NewAppData()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "hackwork-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>
+        /// Creates the game with APPDATA at the given folder (a new one when null) and runs its first frame.
+        /// </summary>
+        public static Hackwork Start(string appData = null, bool benchmark = false)
+        {
+            Environment.SetEnvironmentVariable("APPDATA", appData ?? NewAppData());
+            Hackwork h = new Hackwork(benchmark, 800, 600);
+            h.RunOneFrame();
+            return h;
+        }
+
+        /// <summary>
+        /// The game's screens, bottom first.
+        /// </summary>
+        public static List<Screen> Screens(Hackwork h)
+        {
+            return (List<Screen>)typeof(ScreenManager).GetField("mScreens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.ScreenManager);
+        }
+
+        /// <summary>
+        /// The topmost screen.
+        /// </summary>
+        public static Screen Top(Hackwork h)
+        {
+            List<Screen> screens = Screens(h);
+            return screens[screens.Count - 1];
+        }
+
+        /// <summary>
+        /// Left-clicks the button the way the input manager reports a click, then runs frames until the screen has handled it.
+        /// </summary>
+        public static void Click(Hackwork h, Button b, int frames = 2)
+        {
+            MouseState s = new MouseState((int)(b.Origin.X + b.Position.X + 2), (int)(b.Origin.Y + b.Position.Y + 2), 0,
+                ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            Assert.True(b.ReceiveMouseEvent(MouseEvent.MouseSingleClickLeft, s));
+            for (int i = 0; i < frames; ++i)
+                h.RunOneFrame();
+        }
+
+        /// <summary>
+        /// A private field of a project object, for what no member shows.
+        /// </summary>
+        public static T Field<T>(object o, string name)
+        {
+            Type t = o.GetType();
+            FieldInfo f = null;
+            while (f == null && t != null)
+            {
+                f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                t = t.BaseType;
+            }
+            return (T)f.GetValue(o);
+        }
+    }
+}
