@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Hackwork.GuiElements;
 using Hackwork.Screens;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -59,7 +60,8 @@ namespace Hackwork.Tests
         /// </summary>
         public static void Click(Hackwork h, Button b, int frames = 2)
         {
-            MouseState s = new MouseState((int)(b.Origin.X + b.Position.X + 2), (int)(b.Origin.Y + b.Position.Y + 2), 0,
+            Vector2 origin = Field<Vector2>(b, "mOrigin");
+            MouseState s = new MouseState((int)(origin.X + b.Position.X + 2), (int)(origin.Y + b.Position.Y + 2), 0,
                 ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
             Assert.True(b.ReceiveMouseEvent(MouseEvent.MouseSingleClickLeft, s));
             for (int i = 0; i < frames; ++i)
