@@ -6,6 +6,7 @@ using Hackwork.GuiElements;
 using Hackwork.Screens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,6 +34,8 @@ namespace Hackwork.Tests
         public static Hackwork Start(string appData = null, bool benchmark = false)
         {
             Environment.SetEnvironmentVariable("APPDATA", appData ?? NewAppData());
+            // The music handlers of games started before would play their disposed songs when a song ends.
+            typeof(MediaPlayer).GetField("MediaStateChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Hackwork h = new Hackwork(benchmark, 800, 600);
             h.RunOneFrame();
             return h;
