@@ -42,7 +42,7 @@ namespace Hackwork.GameObjects
             Pair<string, int> name = sNames[Random.Shared.Next(sNames.Length)];
             if (mPrivacyMode)
             {
-                return new Pair<string, int>("host-" + ++mNameCount, name.Second);
+                return new Pair<string, int>("host" + ++mNameCount, name.Second);
             }
             return name;
         }

@@ -34,7 +34,6 @@ namespace Hackwork.GameObjects
         private Vector3 mDiffuseColor;
         private int mCurrentFrame;
         private int mMaxFrames;
-        private static bool sDbg;
 
         public TexturedQuad(Hackwork h, GameScreen s)
         {
@@ -133,8 +132,6 @@ namespace Hackwork.GameObjects
         /// </summary>
         public void Draw()
         {
-            if (!sDbg && System.Environment.GetEnvironmentVariable("PARTS_DBG") != null) { sDbg = true; foreach (SpecialSkill sk in mGameScreen.Skills) sk.Amount = 2; }
-            if (System.Environment.GetEnvironmentVariable("PARTS_DBG") != null && mTexture is RenderTarget2D && mOrigin.X > 0) System.Console.WriteLine("DBG mouse " + Microsoft.Xna.Framework.Input.Mouse.GetState().Position + " plane " + mGameScreen.Camera.MousePosInYPlane);
             Vector3 left = Vector3.Cross(mNormal, mUp);
             Vector3 upperCenter = mOrigin + mUp * mHeight / 2;
             Vector3 upperLeft = upperCenter + left * mWidth / 2;
