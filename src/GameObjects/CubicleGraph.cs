@@ -100,7 +100,8 @@ namespace Hackwork.GameObjects
 
         /// <summary>
         /// Creates player 0's base, or AI player n's, on the grid point nearest the position, with
-        /// roads to its first neighbours.
+        /// roads to its first neighbours. The base stands there even when an earlier base's
+        /// neighbour is closer than NodeClearance, which happens on a small ring with many players.
         /// </summary>
         public Node AddInitialNode(int player, Vector2 position)
         {
@@ -134,9 +135,11 @@ namespace Hackwork.GameObjects
 
         /// <summary>
         /// Creates a chain of new nodes joined by roads from 'from' to from.Position + offset and
-        /// returns the last one, which stands at that point. f is the spacing of the chain: chain
-        /// nodes lie about f * MaxLinkLength apart, so below 1 the chain gets denser. A chain point
-        /// too close to another node is left out and the road runs on to the next one.
+        /// returns the last one, which stands at that point. f is the spacing of the chain as a
+        /// share of MaxLinkLength: the offset is cut into equal steps of at most f * MaxLinkLength,
+        /// so the tutorials' 0.9 gives a slightly denser chain than level 3's 1. A chain point too
+        /// close to another node is left out and the road runs on to the next one; the last node is
+        /// always made.
         /// </summary>
         public Node CreateNodePathTo(Node from, Vector2 offset, float f)
         {
@@ -210,7 +213,6 @@ namespace Hackwork.GameObjects
                     closestDistance = distance;
                 }
             }
-            System.Console.Error.WriteLine("GRAPHDBG ClosestArc " + position + " -> " + closest);
             return closest;
         }
 
@@ -278,7 +280,6 @@ namespace Hackwork.GameObjects
         {
             HalfSeg h = mSegments[arc];
             HalfSeg reverse = Reverse(h);
-            System.Console.Error.WriteLine("GRAPHDBG color " + arc + " " + h.Coords + " " + h.Heading);
             h.CostColor += amount;
             reverse.CostColor += amount;
             mVertexBufferManager.SegmentChangedColor(h, reverse);
@@ -291,7 +292,6 @@ namespace Hackwork.GameObjects
         public void IncreaseCostWithoutColor(int arc, float amount)
         {
             HalfSeg h = mSegments[arc];
-            System.Console.Error.WriteLine("GRAPHDBG cost " + arc + " " + h.Coords + " " + h.Heading);
             Reverse(h).Cost += amount;
             h.Cost += amount;
         }

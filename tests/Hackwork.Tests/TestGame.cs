@@ -34,9 +34,9 @@ namespace Hackwork.Tests
         public static Hackwork Start(string appData = null, bool benchmark = false)
         {
             Environment.SetEnvironmentVariable("APPDATA", appData ?? NewAppData());
-            // The music handlers of games started before would play their disposed songs when a song ends.
-            typeof(MediaPlayer).GetField("MediaStateChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Hackwork h = new Hackwork(benchmark, 800, 600);
+            // A disposed game's music handler would play its disposed song when the song ends.
+            h.Disposed += delegate { typeof(MediaPlayer).GetField("MediaStateChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); };
             h.RunOneFrame();
             return h;
         }
