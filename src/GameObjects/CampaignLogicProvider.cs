@@ -559,6 +559,11 @@ namespace Hackwork.GameObjects
 			// The game reference is not serialized and must be set again after loading.
 			this.Hackwork = h;
 			this.mInstructor.Unserialized (h);
+			// The layout holds only the widgets of the step shown when saved; later steps add the others.
+			this.mInstructorLabel.Unserialized (h);
+			this.mInstructorImage.Unserialized (h);
+			this.mInstructorName.Unserialized (h);
+			this.mNextButton.Unserialized (h);
 		}
 
 		public void ReceiveKeyboardInput ()

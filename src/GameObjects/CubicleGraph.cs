@@ -43,7 +43,7 @@ namespace Hackwork.GameObjects
         /// <summary>
         /// Random spots tried around a node before a new neighbour is given up.
         /// </summary>
-        private const int PlacementTries = 20;
+        private const int PlacementTries = 100;
 
         /// <summary>
         /// Every SettleInterval milliseconds of game time each raised cost and colour keeps only

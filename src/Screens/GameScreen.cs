@@ -584,7 +584,6 @@ namespace Hackwork.Screens
             try
             {
                 mCamera.Unserialized(h);
-                mGraph.Unserialized(h);
 
                 foreach (Entity e in Entities)
                 {
@@ -595,6 +594,10 @@ namespace Hackwork.Screens
                     s.Unserialized(h);
                 }
                 mStatusBar.Unserialized(h);
+                if (mSkillGetImage != null)
+                {
+                    mSkillGetImage.Unserialized(h);
+                }
                 for (int i = 0; i < mAis.Count; i++)
                 {
                     mAis[i].Unserialized(h);

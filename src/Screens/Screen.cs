@@ -286,6 +286,8 @@ namespace Hackwork.Screens
 			// The content cache is not serialised, so it starts empty again after loading.
 			mContent = new Dictionary<string, object>();
 			mLastTime = Hackwork.GameTime.TotalGameTime;
+			// The last input states are not serialised; without them the click that loaded the game counts again.
+			mInputManager.ResetLastInputState();
 
 			return true;
 		}

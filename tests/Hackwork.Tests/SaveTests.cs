@@ -44,6 +44,8 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
+                // One update a frame, so the game loaded is compared before it runs.
+                h.IsFixedTimeStep = false;
                 GameScreen game = StartSkirmish(h);
                 for (int i = 0; i < 30; ++i)
                     h.RunOneFrame();
@@ -56,7 +58,7 @@ namespace Hackwork.Tests
 
                 ClickButton(h, pause, 3);
                 TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mLoadGameButton"));
-                ClickButton(h, TestGame.Top(h), 0);
+                TestGame.Click(h, TestGame.Field<List<Button>>(TestGame.Top(h), "mButtons")[0], 1);
 
                 GameScreen loaded = (GameScreen)TestGame.Top(h);
                 Assert.NotSame(game, loaded);
@@ -98,28 +100,29 @@ namespace Hackwork.Tests
         }
 
         [Fact]
-        public void CampaignLevelRoundTripsWithItsInstructionsRunning()
+        public void CampaignLevelSavedWhileItsInstructionsRunGoesOnAfterReading()
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen game = new GameScreen(h, 1, CampaignLang.English);
+                GameScreen game = new GameScreen(h, 2, CampaignLang.English);
                 h.ScreenManager.AddScreen(game);
-                for (int i = 0; i < 10; ++i)
+                for (int i = 0; i < 5; ++i)
                     h.RunOneFrame();
+                // On to the second step, which shows no instructor image.
+                TestGame.Click(h, TestGame.Field<Button>(TestGame.Field<CampaignLogicProvider>(game, "mCampaignLogic"), "mNextButton"), 5);
                 string file = LoadSaveGameScreen.GetSlotPath(1);
                 GameScreen.Save(file, game);
                 GameScreen read = GameScreen.Read(file, h);
-
-                CampaignLogicProvider logic = TestGame.Field<CampaignLogicProvider>(read, "mCampaignLogic");
-                List<InstructionStep> steps = TestGame.Field<List<InstructionStep>>(logic, "mInstructions");
-                Assert.Equal(TestGame.Field<List<InstructionStep>>(TestGame.Field<CampaignLogicProvider>(game, "mCampaignLogic"), "mInstructions").Count, steps.Count);
                 Assert.Equal(State(game), State(read));
                 h.ScreenManager.RemoveScreen(game);
                 h.ScreenManager.AddScreen(read);
-                float before = TestGame.Field<float>(logic, "mCurrentInstructionTime");
-                for (int i = 0; i < 30; ++i)
-                    h.RunOneFrame();
-                Assert.True(TestGame.Field<float>(logic, "mCurrentInstructionTime") > before);
+
+                CampaignLogicProvider logic = TestGame.Field<CampaignLogicProvider>(read, "mCampaignLogic");
+                List<InstructionStep> steps = TestGame.Field<List<InstructionStep>>(logic, "mInstructions");
+                Assert.Equal(3, steps.Count);
+                // The third step draws the instructor's image and name.
+                TestGame.Click(h, TestGame.Field<Button>(logic, "mNextButton"), 5);
+                Assert.Equal(2, steps.Count);
             }
         }
 
