@@ -88,10 +88,10 @@ namespace Hackwork.Tests
                 int links = target.ConnectedNodes.Count;
                 List<HalfSeg> road = Enumerable.Range(0, g.Graph.GetNumberOfArcs()).Select(g.Graph.GetArc).Where(a => a.Owner2 == target).ToList();
                 bool lit = false;
-                for (int i = 0; i < 900 && target.Owner != 0; i++)
+                for (int i = 0; i < 600 && target.Owner != 0; i++)
                 {
-                    // As a player would, sends the base's viruses again when a wave is spent (the defenders regrow).
-                    if (target.AttackingVirusNumber == 0)
+                    // As a player would, sends the viruses the base has made again: the defenders regrow.
+                    if (own.TotalVirusCount >= 3)
                     {
                         Assert.True(ClickNode(h, g, own, MouseEvent.MouseSingleClickLeft));
                         Assert.True(ClickNode(h, g, target, MouseEvent.MouseSingleClickRight));
@@ -140,11 +140,7 @@ namespace Hackwork.Tests
             using (Hackwork h = TestGame.Start())
             {
                 GameScreen g = StartSkirmish(h, 7);
-                Assert.All(g.PlayerBases, b =>
-                {
-                    Assert.Equal(b.Connectivity, b.ConnectedNodes.Count);
-                    Assert.Equal(new Vector2((int)b.Position.X, (int)b.Position.Y), b.Position);
-                });
+                Assert.All(g.PlayerBases, b => Assert.True(b.ConnectedNodes.Count == b.Connectivity && b.Position == new Vector2((int)b.Position.X, (int)b.Position.Y)));
                 // Grow every node as captures do, so the areas meet and join.
                 g.PathFinder.SetPathfinderState(false);
                 foreach (Node n in Nodes(g).ToList())
@@ -169,9 +165,9 @@ namespace Hackwork.Tests
                 {
                     HalfSeg a = graph.GetArc(i);
                     int x = (int)a.Coords.X, y = (int)a.Coords.Y;
-                    Vector2 step = a.Heading - a.Coords;
+                    // Integer ends (the heading by its reverse arc) one apart: a unit, axis-parallel step.
                     Assert.Equal(new Vector2(x, y), a.Coords);
-                    Assert.Equal(1f, System.Math.Abs(step.X) + System.Math.Abs(step.Y));
+                    Assert.Equal(1f, Vector2.Distance(a.Coords, a.Heading));
                     Assert.Equal(i, graph.GetAdjacentArc(a.Coords, a.Heading));
                     Assert.NotEqual(-1, graph.GetAdjacentArc(a.Heading, a.Coords));
                     List<int> at = graph.GetAdjacenctArcs(x, y);
