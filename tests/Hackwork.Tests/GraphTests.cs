@@ -21,7 +21,6 @@ namespace Hackwork.Tests
                 h.RunOneFrame();
         }
 
-        static List<Node> Nodes(GameScreen g) => TestGame.Field<List<Node>>(g.Graph, "mNodes");
 
         /// <summary>
         /// Starts a skirmish with that many AIs through the menu, on the largest map (size 250).
@@ -66,7 +65,7 @@ namespace Hackwork.Tests
         /// </summary>
         static void CheckLinksAndExtent(GameScreen g)
         {
-            List<Node> nodes = Nodes(g);
+            List<Node> nodes = TestGame.Nodes(g);
             Assert.All(nodes, n => Assert.All(n.ConnectedNodes, m => Assert.Equal(new[] { 1, 1 }, new[] { n.ConnectedNodes.Count(o => o == m), m.ConnectedNodes.Count(o => o == n) })));
             CubicleGraph graph = g.Graph;
             List<Vector2> points = nodes.Select(n => n.Position).Concat(Enumerable.Range(0, graph.GetNumberOfArcs()).Select(i => graph.GetArc(i).Coords)).ToList();
@@ -123,7 +122,7 @@ namespace Hackwork.Tests
                 Assert.Equal(0f, target.Second);
                 Assert.Equal(targetOwner, target.First.Owner);
                 Assert.Contains(target.First, Reach(own, n => true));
-                Assert.Equal(enemyNodes, Nodes(g).Count(n => n.Owner == 1));
+                Assert.Equal(enemyNodes, TestGame.Nodes(g).Count(n => n.Owner == 1));
                 // Level 2's server base gets its roads twice (still one link each); level 3's enemy area is one piece.
                 if (level > 1)
                     Assert.Equal(new[] { own, target.First }, g.PlayerBases);
@@ -143,10 +142,10 @@ namespace Hackwork.Tests
                 Assert.All(g.PlayerBases, b => Assert.True(b.ConnectedNodes.Count == b.Connectivity && b.Position == new Vector2((int)b.Position.X, (int)b.Position.Y)));
                 // Grow every node as captures do, so the areas meet and join.
                 g.PathFinder.SetPathfinderState(false);
-                foreach (Node n in Nodes(g).ToList())
+                foreach (Node n in TestGame.Nodes(g).ToList())
                     g.Graph.CreateSurroundingNodes(n);
                 g.PathFinder.SetPathfinderState(true);
-                List<Node> nodes = Nodes(g);
+                List<Node> nodes = TestGame.Nodes(g);
                 Assert.All(nodes, n => Assert.All(nodes.Where(m => m != n), m => Assert.True(Vector2.Distance(n.Position, m.Position) >= 40)));
                 Assert.Contains(g.PlayerBases.Skip(1), Reach(g.PlayerBases[0], n => true).Contains);
                 CheckLinksAndExtent(g);
@@ -180,7 +179,7 @@ namespace Hackwork.Tests
                 Assert.Empty(graph.GetAdjacenctArcs((int)off.X, (int)off.Y));
 
                 // ClosestArc: a point of the network with no arc start nearer; a node is its own closest point.
-                foreach (Node n in Nodes(g))
+                foreach (Node n in TestGame.Nodes(g))
                 {
                     Assert.Equal(n.Position, graph.ClosestArc(n.Position));
                     Vector2 p = n.Position + new Vector2(7.3f, -11.6f);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Hackwork.GameObjects;
 using Hackwork.GuiElements;
 using Hackwork.Screens;
@@ -112,8 +113,8 @@ namespace Hackwork.Tests
                 TestGame.Click(h, TestGame.Field<Button>(settings, "mGoBack"));
                 TestGame.Click(h, TestGame.Field<Button>(menu, "mExitButton"));
                 Assert.Empty(TestGame.Screens(h));
-                // The exit asked for by the screen manager ends the run at once, saving the settings.
-                h.Run();
+                // What MonoGame does once the exit asked for by the screen manager ends its loop: settings are saved.
+                typeof(Game).GetMethod("DoExiting", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(h, null);
             }
             using (Hackwork h = TestGame.Start(appData))
             {

@@ -14,21 +14,6 @@ namespace Hackwork.Tests
     public class PartsTests
     {
         /// <summary>
-        /// Starts a skirmish through the main menu and runs it until its map is made.
-        /// </summary>
-        private static GameScreen StartSkirmish(Hackwork h)
-        {
-            TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mSkirmishButton"));
-            TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mStartGameBtn"), 4);
-            return (GameScreen)TestGame.Top(h);
-        }
-
-        private static List<Node> Nodes(GameScreen g)
-        {
-            return TestGame.Field<List<Node>>(g.Graph, "mNodes");
-        }
-
-        /// <summary>
         /// Gives the skill of that index one charge, arms it with its status bar button, puts the
         /// mouse on the ground position and left-clicks through the skill's own handler.
         /// </summary>
@@ -45,7 +30,7 @@ namespace Hackwork.Tests
 
         private static Node NearestNeutral(GameScreen g)
         {
-            return Nodes(g).Where(n => n.Owner == -1).OrderBy(n => Vector2.Distance(n.Position, g.PlayerBasePosition)).First();
+            return TestGame.Nodes(g).Where(n => n.Owner == -1).OrderBy(n => Vector2.Distance(n.Position, g.PlayerBasePosition)).First();
         }
 
         [Theory]
@@ -56,8 +41,8 @@ namespace Hackwork.Tests
             using (Hackwork h = TestGame.Start())
             {
                 h.GameSettings.mPrivacyMode = privacy;
-                GameScreen g = StartSkirmish(h);
-                List<string> names = Nodes(g).Where(n => !n.IsBaseNode).Select(n => TestGame.Field<string>(n, "mNodeName")).ToList();
+                GameScreen g = TestGame.StartSkirmish(h);
+                List<string> names = TestGame.Nodes(g).Where(n => !n.IsBaseNode).Select(n => TestGame.Field<string>(n, "mNodeName")).ToList();
                 Assert.NotEmpty(names);
                 Assert.Equal(!privacy, TestGame.Field<string>(g.PlayerBases[0], "mNodeName") == Dns.GetHostName());
                 Assert.All(names, n => Assert.Equal(!privacy, n.StartsWith("www.")));
@@ -69,7 +54,7 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                Node n = NearestNeutral(StartSkirmish(h));
+                Node n = NearestNeutral(TestGame.StartSkirmish(h));
                 n.NodeName = "renamed";
                 h.TextureRenderer.Draw();
                 Texture2D plate = TestGame.Field<TexturedQuad>(n, "mNodeNameQuad").Texture;
@@ -85,7 +70,7 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen g = StartSkirmish(h);
+                GameScreen g = TestGame.StartSkirmish(h);
                 Node n = NearestNeutral(g);
                 int links = n.ConnectedNodes.Count;
                 Assert.True(UseSkill(h, g, 0, n.Position));
@@ -100,7 +85,7 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen g = StartSkirmish(h);
+                GameScreen g = TestGame.StartSkirmish(h);
                 Assert.True(UseSkill(h, g, 2, g.PlayerBasePosition));
                 Assert.All(g.PlayerBases[0].Viruses.Values.SelectMany(v => v), v => Assert.Equal(30000.0, v.BoostTime));
                 Assert.Equal(0, g.Skills[2].Amount);
@@ -112,12 +97,12 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen g = StartSkirmish(h);
+                GameScreen g = TestGame.StartSkirmish(h);
                 Node n = NearestNeutral(g);
-                int count = Nodes(g).Count;
+                int count = TestGame.Nodes(g).Count;
                 Assert.True(UseSkill(h, g, 1, n.Position));
                 Assert.Equal(0, n.Owner);
-                Assert.True(Nodes(g).Count > count);
+                Assert.True(TestGame.Nodes(g).Count > count);
                 Assert.Equal(0, g.Skills[1].Amount);
                 Assert.Equal(1, g.Gamestats.SkillsUsed);
 
@@ -135,7 +120,7 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                TexturedQuad q = new TexturedQuad(h, StartSkirmish(h)) { MaxFrames = 3 };
+                TexturedQuad q = new TexturedQuad(h, TestGame.StartSkirmish(h)) { MaxFrames = 3 };
                 q.CurrentFrame = 2;
                 ++q.CurrentFrame;
                 Assert.Equal(0, q.CurrentFrame);

@@ -12,16 +12,6 @@ namespace Hackwork.Tests
     public class SaveTests
     {
         /// <summary>
-        /// Starts a skirmish through the main menu and runs it until its map is made.
-        /// </summary>
-        private static GameScreen StartSkirmish(Hackwork h)
-        {
-            TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mSkirmishButton"));
-            TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mStartGameBtn"), 4);
-            return (GameScreen)TestGame.Top(h);
-        }
-
-        /// <summary>
         /// Clicks the screen's button of that index in its mButtons.
         /// </summary>
         private static void ClickButton(Hackwork h, object screen, int index)
@@ -46,7 +36,7 @@ namespace Hackwork.Tests
             {
                 // One update a frame, so the game loaded is compared before it runs.
                 h.IsFixedTimeStep = false;
-                GameScreen game = StartSkirmish(h);
+                GameScreen game = TestGame.StartSkirmish(h);
                 for (int i = 0; i < 30; ++i)
                     h.RunOneFrame();
                 ClickButton(h, TestGame.Field<StatusBar>(game, "mStatusBar"), 0);

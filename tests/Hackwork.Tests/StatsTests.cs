@@ -14,21 +14,6 @@ namespace Hackwork.Tests
     public class StatsTests
     {
         /// <summary>
-        /// Starts a skirmish through the main menu and runs it until its map is made.
-        /// </summary>
-        private static GameScreen StartSkirmish(Hackwork h)
-        {
-            TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mSkirmishButton"));
-            TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mStartGameBtn"), 4);
-            return (GameScreen)TestGame.Top(h);
-        }
-
-        private static List<Node> Nodes(GameScreen g)
-        {
-            return TestGame.Field<List<Node>>(g.Graph, "mNodes");
-        }
-
-        /// <summary>
         /// Ends the match as its base changes hands, returns the text of the statistics screen's cells
         /// (win/loss label, then the player/Ai table and the totals table by "column,row") and
         /// clicks "Return to Menu".
@@ -54,17 +39,17 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen g = StartSkirmish(h);
-                Nodes(g).First(n => n.Owner == -1).ChangeOwner(0);
+                GameScreen g = TestGame.StartSkirmish(h);
+                TestGame.Nodes(g).First(n => n.Owner == -1).ChangeOwner(0);
                 while (g.Gamestats.TimePlayed.TotalSeconds < 1.2)
                     h.RunOneFrame();
 
                 StatusBar bar = TestGame.Field<StatusBar>(g, "mStatusBar");
                 Assert.Equal("00:01", TestGame.Field<Label>(bar, "mTimeLabel").Text);
                 float[] shares = TestGame.Field<ProgressBar>(bar, "mProgressBar").Percentages;
-                float owned = Nodes(g).Count(n => n.Owner >= 0);
-                Assert.Equal(2, Nodes(g).Count(n => n.Owner == 0));
-                Assert.Equal(new[] { 0, 1 }.Select(p => Nodes(g).Count(n => n.Owner == p) / owned), shares);
+                float owned = TestGame.Nodes(g).Count(n => n.Owner >= 0);
+                Assert.Equal(2, TestGame.Nodes(g).Count(n => n.Owner == 0));
+                Assert.Equal(new[] { 0, 1 }.Select(p => TestGame.Nodes(g).Count(n => n.Owner == p) / owned), shares);
             }
         }
 
@@ -73,8 +58,8 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen g = StartSkirmish(h);
-                foreach (Node n in Nodes(g).Where(n => n.Owner == -1).Take(2).ToList())
+                GameScreen g = TestGame.StartSkirmish(h);
+                foreach (Node n in TestGame.Nodes(g).Where(n => n.Owner == -1).Take(2).ToList())
                     n.ChangeOwner(0);
                 var slides = TestGame.Field<List<Pair<ToolTip, int>>>(g, "<Achievements>k__BackingField");
                 Assert.Single(slides);
@@ -95,8 +80,8 @@ namespace Hackwork.Tests
             string appData = TestGame.NewAppData();
             using (Hackwork h = TestGame.Start(appData))
             {
-                GameScreen g = StartSkirmish(h);
-                int first = Nodes(g).Count;
+                GameScreen g = TestGame.StartSkirmish(h);
+                int first = TestGame.Nodes(g).Count;
                 Dictionary<string, string> lost = EndMatch(h, g, false);
                 Assert.Equal("Maybe next time...", lost["label"]);
                 Assert.Equal(new[] { "Player", "0", "0", "0.0%" }, Enumerable.Range(0, 4).Select(c => lost["mPlayerAiTable " + c + ",1"]));
@@ -104,8 +89,8 @@ namespace Hackwork.Tests
                 Assert.Equal(first.ToString(), lost["mGlobalTable 1,0"]);
                 Assert.Equal(first.ToString(), lost["mGlobalTable 1,1"]);
 
-                g = StartSkirmish(h);
-                int second = Nodes(g).Count;
+                g = TestGame.StartSkirmish(h);
+                int second = TestGame.Nodes(g).Count;
                 Dictionary<string, string> won = EndMatch(h, g, true);
                 Assert.Equal("Congratulations! You won!", won["label"]);
                 Assert.Equal(new[] { "Player", "2", "1" }, Enumerable.Range(0, 3).Select(c => won["mPlayerAiTable " + c + ",1"]));
@@ -127,7 +112,7 @@ namespace Hackwork.Tests
             Achievement[] earned;
             using (Hackwork h = TestGame.Start(appData))
             {
-                GameScreen g = StartSkirmish(h);
+                GameScreen g = TestGame.StartSkirmish(h);
                 EndMatch(h, g, true);
                 earned = g.Gamestats.AchievementsDone.ToArray();
                 Assert.Contains(Achievement.Destroyer, earned);
@@ -207,15 +192,15 @@ namespace Hackwork.Tests
         {
             using (Hackwork h = TestGame.Start())
             {
-                GameScreen g = StartSkirmish(h);
-                Nodes(g).First(n => n.Owner == -1).ChangeOwner(0);
+                GameScreen g = TestGame.StartSkirmish(h);
+                TestGame.Nodes(g).First(n => n.Owner == -1).ChangeOwner(0);
                 Assert.False(File.Exists(GameStats.GetDefaultPath()));
 
                 TestGame.Click(h, TestGame.Field<List<Button>>(TestGame.Field<StatusBar>(g, "mStatusBar"), "mButtons")[0]);
                 TestGame.Click(h, TestGame.Field<List<Button>>(TestGame.Top(h), "mButtons")[3]);
                 Assert.IsType<MainMenuScreen>(TestGame.Top(h));
                 GameStats stats = GameStats.Read(null, GameStats.GetDefaultPath());
-                Assert.Equal(Nodes(g).Count, stats.NodesInGameTotal);
+                Assert.Equal(TestGame.Nodes(g).Count, stats.NodesInGameTotal);
                 Assert.Equal(1, stats.NodesTakenByPlayerTotal);
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Hackwork.GameObjects;
 using Hackwork.GuiElements;
 using Hackwork.Screens;
 using Microsoft.Xna.Framework;
@@ -35,8 +36,14 @@ namespace Hackwork.Tests
         {
             Environment.SetEnvironmentVariable("APPDATA", appData ?? NewAppData());
             Hackwork h = new Hackwork(benchmark, 800, 600);
-            // A disposed game's music handler would play its disposed song when the song ends.
-            h.Disposed += delegate { typeof(MediaPlayer).GetField("MediaStateChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); };
+            // A disposed game's music handler would play its disposed song when the song ends, and its screen
+            // manager's finalizer would unload the screens left on it from the finalizer thread; a game process
+            // ends before either can happen.
+            h.Disposed += delegate
+            {
+                typeof(MediaPlayer).GetField("MediaStateChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                GC.SuppressFinalize(h.ScreenManager);
+            };
             h.RunOneFrame();
             return h;
         }
@@ -69,6 +76,24 @@ namespace Hackwork.Tests
             Assert.True(b.ReceiveMouseEvent(MouseEvent.MouseSingleClickLeft, s));
             for (int i = 0; i < frames; ++i)
                 h.RunOneFrame();
+        }
+
+        /// <summary>
+        /// Starts a skirmish through the main menu and runs it until its map is made.
+        /// </summary>
+        public static GameScreen StartSkirmish(Hackwork h)
+        {
+            Click(h, Field<Button>(Top(h), "mSkirmishButton"));
+            Click(h, Field<Button>(Top(h), "mStartGameBtn"), 4);
+            return (GameScreen)Top(h);
+        }
+
+        /// <summary>
+        /// Every node of the game's map.
+        /// </summary>
+        public static List<Node> Nodes(GameScreen g)
+        {
+            return Field<List<Node>>(g.Graph, "mNodes");
         }
 
         /// <summary>
