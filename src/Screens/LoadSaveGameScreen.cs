@@ -134,31 +134,11 @@ namespace Hackwork.Screens
 
 			Hackwork.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-			int Width, Height;
-			Viewport view = Hackwork.GraphicsDevice.Viewport;
-			Width = view.Width;
-			Height = view.Height;
-
 			DrawTitle();
 			DrawHackworkLogo();
 			AlphablendScreenBelow();
 
-			Button before = null;
-			foreach (Button b in mButtons)
-			{
-				if (before == null)
-				{
-					// The column is centred vertically, each button directly under the one before.
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, Height / 2.0f - mButtons.Count * (b.Dimension.Y / 2));
-				}
-				else
-				{
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, before.Position.Y + before.Dimension.Y);
-				}
-
-				b.Draw();
-				before = b;
-			}
+			DrawButtonColumn(mButtons);
 
 			Hackwork.SpriteBatch.End();
 		}

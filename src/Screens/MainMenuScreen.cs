@@ -124,9 +124,6 @@ namespace Hackwork.Screens
 
 			Hackwork.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-			int Width = Hackwork.GraphicsDevice.Viewport.Width;
-			int Height = Hackwork.GraphicsDevice.Viewport.Height;
-
 			DrawTitle();
 			DrawHackworkLogo();
 
@@ -137,22 +134,7 @@ namespace Hackwork.Screens
 			buttons.Add(mSettingsButton);
 			buttons.Add(mExitButton);
 
-			Button before = null;
-			foreach (Button b in buttons)
-			{
-				if (before == null)
-				{
-					// Raised by half the stack height, so the column is centred vertically.
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, Height / 2.0f - buttons.Count * (b.Dimension.Y / 2));
-				}
-				else
-				{
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, before.Position.Y + before.Dimension.Y);
-				}
-
-				b.Draw();
-				before = b;
-			}
+			DrawButtonColumn(buttons);
 
 			Hackwork.SpriteBatch.End();
 		}

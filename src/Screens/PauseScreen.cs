@@ -108,33 +108,11 @@ namespace Hackwork.Screens
 
 			Hackwork.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-			int Width, Height;
-			Viewport view = Hackwork.GraphicsDevice.Viewport;
-			Width = view.Width;
-			Height = Hackwork.GraphicsDevice.Viewport.Height;
-
 			DrawTitle();
 			DrawHackworkLogo();
 			AlphablendScreenBelow();
 
-			Button before = null;
-			foreach (Button b in mButtons)
-			{
-				if (before == null)
-				{
-					// The first button is raised by half the stack height, about centring the
-					// column vertically.
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, Height / 2.0f - mButtons.Count * (b.Dimension.Y / 2));
-				}
-				else
-				{
-					// Each following button sits directly under the previous one with no gap.
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, before.Position.Y + before.Dimension.Y);
-				}
-
-				b.Draw();
-				before = b;
-			}
+			DrawButtonColumn(mButtons);
 
 			Hackwork.SpriteBatch.End();
 		}

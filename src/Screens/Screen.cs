@@ -277,6 +277,34 @@ namespace Hackwork.Screens
 		{
             mTitle.Draw();
 		}
+
+		/// <summary>
+		/// Draws the buttons as a column centred in the viewport.
+		/// </summary>
+		private protected void DrawButtonColumn(List<Button> buttons)
+		{
+			int Width = Hackwork.GraphicsDevice.Viewport.Width;
+			int Height = Hackwork.GraphicsDevice.Viewport.Height;
+
+			Button before = null;
+			foreach (Button b in buttons)
+			{
+				if (before == null)
+				{
+					// The first button is raised by half the stack height, about centring the
+					// column vertically.
+					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, Height / 2.0f - buttons.Count * (b.Dimension.Y / 2));
+				}
+				else
+				{
+					// Each following button sits directly under the previous one with no gap.
+					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, before.Position.Y + before.Dimension.Y);
+				}
+
+				b.Draw();
+				before = b;
+			}
+		}
 		#endregion
 
 		#region Unserialization
