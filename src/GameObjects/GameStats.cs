@@ -43,8 +43,10 @@ namespace Hackwork.GameObjects
         }
 
         /// <summary>
-        /// Nodes each player owns now, indexed by owner number (0 is the player).
+        /// Nodes each player owns now, indexed by owner number (0 is the player). A live count of the
+        /// match, not written to the XML file, so every match starts it afresh.
         /// </summary>
+        [XmlIgnore]
         public List<int> NodesOwnedByPlayer { get; set; }
 
         /// <summary>
@@ -52,6 +54,7 @@ namespace Hackwork.GameObjects
         /// </summary>
         public List<int> NodesTakenByPlayer { get; set; }
 
+        [XmlIgnore]
         public int NodesInGame { get; set; }
 
         public int NodesLost { get; set; }
@@ -77,13 +80,16 @@ namespace Hackwork.GameObjects
 
         /// <summary>
         /// Starts the figures of a new match for the given number of players; the totals and the
-        /// achievements are kept.
+        /// achievements are kept. The live node counts stay as the map has them, so a campaign
+        /// level can call this after building its map; the owned list grows to the players.
         /// </summary>
         public void ResetSingleGameStats(int players)
         {
-            NodesOwnedByPlayer = new List<int>(new int[players]);
+            while (NodesOwnedByPlayer.Count < players)
+            {
+                NodesOwnedByPlayer.Add(0);
+            }
             NodesTakenByPlayer = new List<int>(new int[players]);
-            NodesInGame = 0;
             NodesLost = 0;
             SkillsUsed = 0;
             OnlyAppleTaken = true;

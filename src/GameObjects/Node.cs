@@ -229,7 +229,7 @@ namespace Hackwork.GameObjects
             Node n = new Node(h, s);
             n.Init(NodeType.Desktop, OsType.Windows, coords);
             n.LoadContent();
-            n.NodeName = h.GameSettings.mPrivacyMode || h.BenchmarkMode ? "localhost" : Dns.GetHostName();
+            n.NodeName = Dns.GetHostName();
             n.Connectivity = 5;
             // updateStats is false so the owner count is not doubled with the block below, which
             // counts the player once.

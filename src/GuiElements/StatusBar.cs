@@ -69,7 +69,7 @@ namespace Hackwork.GuiElements
         }
         
         /// <summary>
-        /// Any skill that is neither a scan nor a refactoring skill maps to the third skill button.
+        /// Any skill that is neither a scan nor a zero day exploit skill maps to the third skill button.
         /// </summary>
         public Vector2 GetSkillPosition(SpecialSkill s)
         {

@@ -15,13 +15,6 @@ namespace Hackwork.Tests
     /// </summary>
     public class GraphTests
     {
-        static void Frames(Hackwork h, int n)
-        {
-            for (int i = 0; i < n; ++i)
-                h.RunOneFrame();
-        }
-
-
         /// <summary>
         /// Starts a skirmish with that many AIs through the menu, on the largest map (size 250).
         /// </summary>
@@ -43,7 +36,7 @@ namespace Hackwork.Tests
         {
             Vector2 at = g.Camera.SpaceToScreenCoords(new Vector3(n.Position.X, 0, n.Position.Y));
             Mouse.SetPosition((int)at.X, (int)at.Y);
-            Frames(h, 3);
+            TestGame.Frames(h, 3);
             return n.ReceiveMouseEvent(e, Mouse.GetState());
         }
 
@@ -116,7 +109,7 @@ namespace Hackwork.Tests
             {
                 GameScreen g = new GameScreen(h, level, CampaignLang.English);
                 h.ScreenManager.AddScreen(g);
-                Frames(h, 4);
+                TestGame.Frames(h, 4);
                 Node own = g.PlayerBases[0];
                 Pair<Node, float> target = g.Graph.GetClosestGameNode(own.Position + new Vector2(0, north));
                 Assert.Equal(0f, target.Second);
@@ -124,8 +117,13 @@ namespace Hackwork.Tests
                 Assert.Contains(target.First, Reach(own, n => true));
                 Assert.Equal(enemyNodes, TestGame.Nodes(g).Count(n => n.Owner == 1));
                 // Level 2's server base gets its roads twice (still one link each); level 3's enemy area is one piece.
+                // The match's node counts are the map's, also after the level's own reset of its figures.
+                Assert.Equal(TestGame.Nodes(g).Count, g.Gamestats.NodesInGame);
                 if (level > 1)
+                {
                     Assert.Equal(new[] { own, target.First }, g.PlayerBases);
+                    Assert.Equal(new[] { 1, enemyNodes }, g.Gamestats.NodesOwnedByPlayer);
+                }
                 if (level == 2)
                     Assert.Equal(NodeType.Server, target.First.Type);
                 Assert.Equal(enemyNodes, Reach(target.First, n => n.Owner == 1).Count(n => n.Owner == 1));
@@ -210,7 +208,7 @@ namespace Hackwork.Tests
                 both(4, 6);
 
                 h.GameSettings.mGameSpeedFactor = 10;
-                Frames(h, 90);
+                TestGame.Frames(h, 90);
                 both(1, 1);
             }
         }

@@ -7,7 +7,6 @@ using Hackwork.GameObjects;
 using Hackwork.GuiElements;
 using Hackwork.Screens;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Hackwork.Tests
@@ -17,22 +16,6 @@ namespace Hackwork.Tests
     /// </summary>
     public class MenuTests
     {
-        /// <summary>
-        /// Left-clicks a mouse receiver at the given point, as the input manager reports a click.
-        /// </summary>
-        static bool Press(IMouseReceiver r, Vector2 at)
-        {
-            MouseState s = new MouseState((int)at.X, (int)at.Y, 0, ButtonState.Pressed, ButtonState.Released,
-                ButtonState.Released, ButtonState.Released, ButtonState.Released);
-            return r.ReceiveMouseEvent(MouseEvent.MouseSingleClickLeft, s);
-        }
-
-        static void Frames(Hackwork h, int n = 2)
-        {
-            for (int i = 0; i < n; ++i)
-                h.RunOneFrame();
-        }
-
         /// <summary>
         /// Clicks a main menu entry, checks the screen it opens, clicks that screen's Back button
         /// and checks the menu is on top again.
@@ -100,13 +83,13 @@ namespace Hackwork.Tests
                 Checkbox musicOn = TestGame.Field<Checkbox>(settings, "mMusicCheckbox");
 
                 // Unticking the box silences the slider; moving the slider ticks the box again.
-                Assert.True(Press(musicOn, musicOn.Position + new Vector2(2, 2)));
-                Frames(h);
+                Assert.True(TestGame.Press(musicOn, musicOn.Position + new Vector2(2, 2)));
+                TestGame.Frames(h);
                 Assert.Equal(0, music.Value);
                 Assert.Equal(0, h.GameSettings.mBackgroundMusicVolume);
                 // 40 % of the slider's track, from a whole pixel so the value is not rounded down.
-                Assert.True(Press(music, new Vector2((float)Math.Ceiling(music.Position.X) + (music.Dimension.X - 15) * 0.4f, music.Position.Y + 2)));
-                Frames(h);
+                Assert.True(TestGame.Press(music, new Vector2((float)Math.Ceiling(music.Position.X) + (music.Dimension.X - 15) * 0.4f, music.Position.Y + 2)));
+                TestGame.Frames(h);
                 Assert.Equal(40, h.GameSettings.mBackgroundMusicVolume);
                 Assert.True(musicOn.Checked);
 
@@ -144,7 +127,7 @@ namespace Hackwork.Tests
                 Assert.Equal(2, hard.Count);
                 TestGame.Click(h, TestGame.Field<Button>(setup, "mAddPlayerBtn"));
 
-                Assert.True(Press(hard[2], hard[2].Position + new Vector2(2, 2)));
+                Assert.True(TestGame.Press(hard[2], hard[2].Position + new Vector2(2, 2)));
                 TestGame.Click(h, TestGame.Field<Button>(colors[1], "mButton"));
                 TestGame.Click(h, TestGame.Field<Button>(setup, "mStartGameBtn"));
 
@@ -157,7 +140,7 @@ namespace Hackwork.Tests
 
                 // The statistics screen's Return to Menu removes the match and shows the menu.
                 h.ScreenManager.AddScreen(new StatsScreen(h, game, false, game.Gamestats));
-                Frames(h);
+                TestGame.Frames(h);
                 TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mMainMenuBtn"));
                 Assert.Equal(new Screen[] { menu }, TestGame.Screens(h));
             }
@@ -187,8 +170,8 @@ namespace Hackwork.Tests
                 h.SpriteBatch.End();
                 // Drawn and hit at the table's Origin + Position plus the first column and row.
                 Vector2 cell = new Vector2(110, 220) + name.Dimension + new Vector2(10, 5);
-                Assert.False(Press(button, cell - new Vector2(2, 2)));
-                Assert.True(Press(button, cell + new Vector2(2, 2)));
+                Assert.False(TestGame.Press(button, cell - new Vector2(2, 2)));
+                Assert.True(TestGame.Press(button, cell + new Vector2(2, 2)));
                 Assert.True(button.WasClickedOnce);
 
                 // Emptying the last row shrinks the table to the rows left.

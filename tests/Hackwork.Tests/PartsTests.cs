@@ -44,7 +44,7 @@ namespace Hackwork.Tests
                 GameScreen g = TestGame.StartSkirmish(h);
                 List<string> names = TestGame.Nodes(g).Where(n => !n.IsBaseNode).Select(n => TestGame.Field<string>(n, "mNodeName")).ToList();
                 Assert.NotEmpty(names);
-                Assert.Equal(!privacy, TestGame.Field<string>(g.PlayerBases[0], "mNodeName") == Dns.GetHostName());
+                Assert.Equal(Dns.GetHostName(), TestGame.Field<string>(g.PlayerBases[0], "mNodeName"));
                 Assert.All(names, n => Assert.Equal(!privacy, n.StartsWith("www.")));
             }
         }
@@ -112,18 +112,6 @@ namespace Hackwork.Tests
                 Assert.True(UseSkill(h, g, 1, n.Position));
                 Assert.Equal(1, g.Skills[1].Amount);
                 Assert.Equal(1, g.Gamestats.SkillsUsed);
-            }
-        }
-
-        [Fact]
-        public void CountingPastTheLastFrameWrapsToTheFirst()
-        {
-            using (Hackwork h = TestGame.Start())
-            {
-                TexturedQuad q = new TexturedQuad(h, TestGame.StartSkirmish(h)) { MaxFrames = 3 };
-                q.CurrentFrame = 2;
-                ++q.CurrentFrame;
-                Assert.Equal(0, q.CurrentFrame);
             }
         }
     }

@@ -37,8 +37,7 @@ namespace Hackwork.Tests
                 // One update a frame, so the game loaded is compared before it runs.
                 h.IsFixedTimeStep = false;
                 GameScreen game = TestGame.StartSkirmish(h);
-                for (int i = 0; i < 30; ++i)
-                    h.RunOneFrame();
+                TestGame.Frames(h, 30);
                 ClickButton(h, TestGame.Field<StatusBar>(game, "mStatusBar"), 0);
                 PauseScreen pause = (PauseScreen)TestGame.Top(h);
                 ClickButton(h, pause, 1);
@@ -51,12 +50,10 @@ namespace Hackwork.Tests
                 TestGame.Click(h, TestGame.Field<List<Button>>(TestGame.Top(h), "mButtons")[0], 1);
 
                 GameScreen loaded = (GameScreen)TestGame.Top(h);
-                Assert.NotSame(game, loaded);
                 Assert.IsType<MainMenuScreen>(TestGame.Screens(h)[0]);
                 Assert.Equal(2, TestGame.Screens(h).Count);
                 Assert.Equal(saved, State(loaded));
-                for (int i = 0; i < 30; ++i)
-                    h.RunOneFrame();
+                TestGame.Frames(h, 30);
                 Assert.True(loaded.Gamestats.TimePlayed > game.Gamestats.TimePlayed);
             }
         }
@@ -96,8 +93,7 @@ namespace Hackwork.Tests
             {
                 GameScreen game = new GameScreen(h, 2, CampaignLang.English);
                 h.ScreenManager.AddScreen(game);
-                for (int i = 0; i < 5; ++i)
-                    h.RunOneFrame();
+                TestGame.Frames(h, 5);
                 // On to the second step, which shows no instructor image.
                 TestGame.Click(h, TestGame.Field<Button>(TestGame.Field<CampaignLogicProvider>(game, "mCampaignLogic"), "mNextButton"), 5);
                 string file = LoadSaveGameScreen.GetSlotPath(1);

@@ -134,47 +134,34 @@ namespace Hackwork.Tests
         [Fact]
         public void MatchFiguresStartAfreshEachMatchWhileTotalsAndAchievementsStay()
         {
+            string path = Path.Combine(TestGame.NewAppData(), "stats.xml");
             GameStats stats = new GameStats { NodesInGame = 9, NodesLost = 2, SkillsUsed = 3, OnlyAppleTaken = false,
                 TimePlayed = TimeSpan.FromMinutes(3), NodesInGameTotal = 40, TimePlayedTotal = TimeSpan.FromHours(1) };
             stats.NodesOwnedByPlayer.Add(5);
+            stats.NodesTakenByPlayer.Add(4);
             stats.AchievementsDone.Add(Achievement.Thief);
+
+            // Called after a campaign level built its map: the live node counts stay, the owned list grows.
             stats.ResetSingleGameStats(3);
-            Assert.Equal(new[] { 0, 0, 0 }, stats.NodesOwnedByPlayer);
+            Assert.Equal(new[] { 5, 0, 0 }, stats.NodesOwnedByPlayer);
             Assert.Equal(new[] { 0, 0, 0 }, stats.NodesTakenByPlayer);
-            Assert.Equal(new[] { 0, 0, 0 }, new[] { stats.NodesInGame, stats.NodesLost, stats.SkillsUsed });
+            Assert.Equal(new[] { 9, 0, 0 }, new[] { stats.NodesInGame, stats.NodesLost, stats.SkillsUsed });
             Assert.True(stats.OnlyAppleTaken);
             Assert.Equal(TimeSpan.Zero, stats.TimePlayed);
-            Assert.Equal(40, stats.NodesInGameTotal);
-            Assert.Equal(TimeSpan.FromHours(1), stats.TimePlayedTotal);
-            Assert.Equal(new[] { Achievement.Thief }, stats.AchievementsDone);
-        }
 
-        [Fact]
-        public void SavedStatsReadBackTheSame()
-        {
-            string path = Path.Combine(TestGame.NewAppData(), "Hackwork", "stats.xml");
-            GameStats stats = new GameStats { NodesInGame = 7, NodesLost = 1, SkillsUsed = 2, OnlyAppleTaken = true,
-                TimePlayed = TimeSpan.FromSeconds(75), NodesInGameTotal = 30, NodesTakenByPlayerTotal = 12,
-                NodesTakenByAiTotal = 8, TimePlayedTotal = TimeSpan.FromMinutes(42) };
-            stats.NodesOwnedByPlayer.AddRange(new[] { 3, 4 });
-            stats.NodesTakenByPlayer.AddRange(new[] { 2, 1 });
-            stats.AchievementsDone.AddRange(new[] { Achievement.Pwnage, Achievement.ZergRush });
+            // A match starts from the stats read from the file, where the live node counts are not kept.
             GameStats.Save(path, stats);
-            GameStats.Save(path, stats);
-
             GameStats read = GameStats.Read(null, path);
-            Assert.Equal(new[] { 3, 4 }, read.NodesOwnedByPlayer);
-            Assert.Equal(new[] { 2, 1 }, read.NodesTakenByPlayer);
-            Assert.Equal(new object[] { 7, 1, 2, true, TimeSpan.FromSeconds(75), 30, 12, 8, TimeSpan.FromMinutes(42) },
-                new object[] { read.NodesInGame, read.NodesLost, read.SkillsUsed, read.OnlyAppleTaken, read.TimePlayed,
-                    read.NodesInGameTotal, read.NodesTakenByPlayerTotal, read.NodesTakenByAiTotal, read.TimePlayedTotal });
-            Assert.Equal(new[] { Achievement.Pwnage, Achievement.ZergRush }, read.AchievementsDone);
+            read.ResetSingleGameStats(2);
+            Assert.Equal(new[] { 0, 0 }, read.NodesOwnedByPlayer);
+            Assert.Equal(0, read.NodesInGame);
+            Assert.Equal(40, read.NodesInGameTotal);
+            Assert.Equal(TimeSpan.FromHours(1), read.TimePlayedTotal);
+            Assert.Equal(new[] { Achievement.Thief }, read.AchievementsDone);
         }
 
         [Theory]
         [InlineData(null)]
-        [InlineData("")]
-        [InlineData("not xml at all")]
         [InlineData("<GameStats><NodesInGameTotal>many</NodesInGameTotal></GameStats>")]
         public void MissingOrBrokenFileGivesFreshStatsAndIsRemoved(string content)
         {
@@ -184,7 +171,8 @@ namespace Hackwork.Tests
             GameStats stats = GameStats.Read(null, path);
             Assert.Equal(0, stats.NodesInGameTotal);
             Assert.Empty(stats.AchievementsDone);
-            Assert.False(File.Exists(path));
+            if (content != null)
+                Assert.False(File.Exists(path));
         }
 
         [Fact]

@@ -66,16 +66,31 @@ namespace Hackwork.Tests
         }
 
         /// <summary>
-        /// Left-clicks the button the way the input manager reports a click, then runs frames until the screen has handled it.
+        /// Runs that many frames.
+        /// </summary>
+        public static void Frames(Hackwork h, int n = 2)
+        {
+            for (int i = 0; i < n; ++i)
+                h.RunOneFrame();
+        }
+
+        /// <summary>
+        /// Left-clicks a mouse receiver at the given point, as the input manager reports a click.
+        /// </summary>
+        public static bool Press(IMouseReceiver r, Vector2 at)
+        {
+            MouseState s = new MouseState((int)at.X, (int)at.Y, 0, ButtonState.Pressed, ButtonState.Released,
+                ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            return r.ReceiveMouseEvent(MouseEvent.MouseSingleClickLeft, s);
+        }
+
+        /// <summary>
+        /// Left-clicks the button, then runs frames until the screen has handled it.
         /// </summary>
         public static void Click(Hackwork h, Button b, int frames = 2)
         {
-            Vector2 origin = Field<Vector2>(b, "mOrigin");
-            MouseState s = new MouseState((int)(origin.X + b.Position.X + 2), (int)(origin.Y + b.Position.Y + 2), 0,
-                ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
-            Assert.True(b.ReceiveMouseEvent(MouseEvent.MouseSingleClickLeft, s));
-            for (int i = 0; i < frames; ++i)
-                h.RunOneFrame();
+            Assert.True(Press(b, Field<Vector2>(b, "mOrigin") + b.Position + new Vector2(2, 2)));
+            Frames(h, frames);
         }
 
         /// <summary>
