@@ -106,8 +106,9 @@ namespace Hackwork.Tests
                 Assert.Equal(0, g.Skills[1].Amount);
                 Assert.Equal(1, g.Gamestats.SkillsUsed);
 
+                // The point farthest from any node, so the mouse's whole pixels keep it a miss.
                 Vector2 far = Enumerable.Range(0, 16).Select(i => g.PlayerBasePosition + 100 * new Vector2((float)System.Math.Cos(i * 0.4), (float)System.Math.Sin(i * 0.4)))
-                    .First(p => g.Graph.GetClosestGameNode(p).Second > 50);
+                    .OrderBy(p => g.Graph.GetClosestGameNode(p).Second).Last();
                 Assert.True(UseSkill(h, g, 1, far));
                 Assert.True(UseSkill(h, g, 1, n.Position));
                 Assert.Equal(1, g.Skills[1].Amount);
