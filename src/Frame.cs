@@ -71,9 +71,8 @@ namespace Hackwork
 
 			// Positions add as plain vectors, so the result sits at the sum of both offsets.
 			result.Translation = a.Translation + b.Translation;
-			// Component-wise quaternion sum, not a product; the result is not renormalised, so
-			// later transforms may scale as well as rotate.
-			result.Rotation = a.Rotation + b.Rotation;
+			// The rotations are composed: a's turn first, then b's, as RotateWorld does.
+			result.Rotation = Quaternion.Concatenate(a.Rotation, b.Rotation);
 
 			return result;
 		}
@@ -180,15 +179,17 @@ namespace Hackwork
 					return;
 
 				// Dot of two unit vectors is the cosine of the angle between them, e.g. 0 gives
-				// pi/2.
-				var angle =(float) Math.Acos(Vector3.Dot(Forward,s));
-				// Cross of opposite vectors is zero, so turning by exactly 180 degrees has no
-				// usable axis.
+				// pi/2. Rounding can push it just past 1 or -1, where acos has no value.
+				var angle =(float) Math.Acos(MathHelper.Clamp(Vector3.Dot(Forward,s), -1f, 1f));
+				// Cross of opposite vectors is zero, so turning by exactly 180 degrees turns about
+				// the up vector instead.
 				var axis = Vector3.Cross(Forward,s);
+				if(axis == Vector3.Zero)
+					axis = Up;
 				axis.Normalize();
 
-				// Applied locally, which matches an axis computed from the current forward.
-				RotateLocal(axis, angle);
+				// Applied in world axes, as the axis is computed from world vectors.
+				RotateWorld(axis, angle);
 			}
 		}
 

@@ -105,11 +105,10 @@ namespace Hackwork
 				if (File.Exists(settingsFilename)) {
 					File.Delete(settingsFilename);
 				}
-				// If serialization throws, the stream is not closed here.
-				var stream = File.OpenWrite(settingsFilename);
-				var serializer = new XmlSerializer(typeof(GameSettings));
-				serializer.Serialize(stream, gameSettings);
-				stream.Close();
+				using (var stream = File.OpenWrite(settingsFilename)) {
+					var serializer = new XmlSerializer(typeof(GameSettings));
+					serializer.Serialize(stream, gameSettings);
+				}
 
 
 			} catch (IOException) {
@@ -122,8 +121,8 @@ namespace Hackwork
 		/// <returns>The default settings path.</returns>
 		public static string GetDefaultSettingsPath()
 		{
-			var appData = Environment.GetEnvironmentVariable("APPDATA");
-			// If APPDATA is unset the result is a path relative to the root.
+			// Where APPDATA is unset, as on Linux, the user's application data folder is used.
+			var appData = Environment.GetEnvironmentVariable("APPDATA") ?? Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 			return appData + "/Hackwork/settings.xml";
 		}
 	}

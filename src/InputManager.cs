@@ -172,9 +172,11 @@ namespace Hackwork {
         /// Update mouse event handling
         /// </summary>
         private void UpdateMouse() {
-            // If there are no receiver, the return
-            if (mMouseReceivers.Count == 0)
+            // If there are no receiver, keep the mouse state and return
+            if (mMouseReceivers.Count == 0) {
+                mLastMouseState = Mouse.GetState();
                 return;
+            }
 
             // Get the current mouse state
             MouseState currentMouseState = Mouse.GetState();

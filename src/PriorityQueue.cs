@@ -46,16 +46,15 @@ namespace Hackwork
             // Then successively swap with whichever child has a lower value until
             // the n-th node is in a correct place.
             int currIndex = 1;
-            // Sifts down while a child compares lower than the current element. Only a CompareTo
-            // result of exactly -1 counts as lower.
+            // Sifts down while a child compares lower than the current element.
             while (2 * currIndex <= mSize 
-                && (mHeap[2 * currIndex].CompareTo(mHeap[currIndex]) == -1
-                    || (2 * currIndex + 1 <= mSize && mHeap[2 * currIndex + 1].CompareTo(mHeap[currIndex])==-1)))
+                && (mHeap[2 * currIndex].CompareTo(mHeap[currIndex]) < 0
+                    || (2 * currIndex + 1 <= mSize && mHeap[2 * currIndex + 1].CompareTo(mHeap[currIndex]) < 0)))
             {
                 int toSwap;
                 // Picks the right child when it is not larger than the left. When 2 * currIndex ==
                 // mSize only the left child exists.
-                if (2 * currIndex != mSize && mHeap[2 * currIndex].CompareTo(mHeap[2 * currIndex + 1]) != -1)
+                if (2 * currIndex != mSize && mHeap[2 * currIndex].CompareTo(mHeap[2 * currIndex + 1]) >= 0)
                 {
                     toSwap = 2 * currIndex + 1;
                 }
@@ -87,8 +86,8 @@ namespace Hackwork
 
             // Correct the priority-queue
             int currIndex = mSize;
-            // Sifts up while the new element compares exactly -1 against its parent.
-            while (currIndex > 1 && mHeap[currIndex].CompareTo(mHeap[currIndex / 2]) == -1)
+            // Sifts up while the new element compares lower than its parent.
+            while (currIndex > 1 && mHeap[currIndex].CompareTo(mHeap[currIndex / 2]) < 0)
             {
                 T temp = mHeap[currIndex];
                 mHeap[currIndex] = mHeap[currIndex / 2];

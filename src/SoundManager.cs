@@ -50,6 +50,7 @@ namespace Hackwork
             {
                 if (mPlayingEffects[i].State == SoundState.Stopped)
                 {
+                    mPlayingEffects[i].Dispose();
                     mPlayingEffects.RemoveAt(i);
                     --i;
                 }
@@ -114,6 +115,7 @@ namespace Hackwork
             foreach(SoundEffectInstance sei in mPlayingEffects)
             {
                 sei.Stop();
+                sei.Dispose();
             }
             mPlayingEffects.Clear();
         }
@@ -165,6 +167,8 @@ namespace Hackwork
         }
         public void StopBackgroundMusic()
         {
+            // Without its handler the stop does not start the next track.
+            MediaPlayer.MediaStateChanged -= MediaPlayerStateChanged;
             MediaPlayer.Stop();
         }
         public void RestartBackgroundMusic()

@@ -167,7 +167,8 @@ namespace Hackwork.GameObjects
             {
                 mFrame.Translation = new Vector3(newPos.X, mFrame.Translation.Y, newPos.Y);
             }
-            
+            // A zoom or turn in the same input pass rebuilds the frame around this point.
+            mLookPointInXzPlane = CalculateLookPointInXzPlane();
         }
 
         private Vector2 CalculateLookPointInXzPlane(Frame frame = null)
@@ -452,10 +453,6 @@ namespace Hackwork.GameObjects
                     ZoomValue = ZoomValueFromHeight(mFrame.Translation.Y);
                     break;
             }
-            MouseState state = Mouse.GetState();
-            mMousePosInYPlane = CalculateScreenToYPlane(new Vector2(state.X, state.Y));
-            mMouseRay = CalculateScreenCoordsRay(new Vector2(state.X, state.Y));
-
             // The view matrix, corners and look point are refreshed only after a move. Anything
             // that changes mFrame must set mPositionChanged, or stale matrices will persist.
             if (mPositionChanged)
@@ -467,6 +464,10 @@ namespace Hackwork.GameObjects
                 mLookPointInXzPlane = CalculateLookPointInXzPlane();
                 mPositionChanged = false;
             }
+            // The mouse is picked with this frame's view matrix.
+            MouseState state = Mouse.GetState();
+            mMousePosInYPlane = CalculateScreenToYPlane(new Vector2(state.X, state.Y));
+            mMouseRay = CalculateScreenCoordsRay(new Vector2(state.X, state.Y));
         }
 
         public void ReceiveKeyboardInput()
@@ -481,15 +482,15 @@ namespace Hackwork.GameObjects
                     {
                         Pan(new Vector2(0, panSpeed * -1), true);
                     }
-                    if (GameScreen.InputManager.IsKeyPressed(Keys.S))
+                    if (GameScreen.InputManager.IsKeyPressed(Hackwork.GameSettings.mKeyMapping.ActionToKey(ActionType.CameraMoveDown)))
                     {
                         Pan(new Vector2(0, panSpeed * 1), true);
                     }
-                    if (GameScreen.InputManager.IsKeyPressed(Keys.D))
+                    if (GameScreen.InputManager.IsKeyPressed(Hackwork.GameSettings.mKeyMapping.ActionToKey(ActionType.CameraMoveRight)))
                     {
                         Pan(new Vector2(panSpeed * 1, 0), true);
                     }
-                    if (GameScreen.InputManager.IsKeyPressed(Keys.A))
+                    if (GameScreen.InputManager.IsKeyPressed(Hackwork.GameSettings.mKeyMapping.ActionToKey(ActionType.CameraMoveLeft)))
                     {
                         Pan(new Vector2(panSpeed * -1, 0), true);
                     }

@@ -426,6 +426,7 @@ namespace Hackwork.GameObjects
 						if (this.TargetNode.ConnectedNodes [i].Owner == 0) {
 							this.mInstructions.Add (mInstructionProvider.Campaign2Intro5);
 							this.mTargetNeighbourTaken = true;
+							break;
 						}
 					}
 				}

@@ -258,7 +258,8 @@ namespace Hackwork.GameObjects
         public static Node CreateAiBase(Hackwork h, Screen s, Vector2 position, int playerNumber, bool updateStats = true)
         {
             // Starts from a player base with stats off, then switches the owner to the AI. The
-            // extra loop gives the AI base ten units of each OS against the player's five.
+            // change of owner removes the base's units, so the loop gives the AI base ten units
+            // of each OS against the player's five.
             var node = CreateBaseNode(h, s, position, false);
             // Stats are off here too, so the player's count is never raised for an AI base. The
             // block below counts the AI player once.
@@ -266,7 +267,7 @@ namespace Hackwork.GameObjects
             node.Position = position;
             node.NodeName = "AiBase";
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 10; i++)
             {
                 node.AddVirus(OsType.Apple, false);
                 node.AddVirus(OsType.Linux, false);
@@ -1100,7 +1101,9 @@ namespace Hackwork.GameObjects
 
             SpriteFont font = GameScreen.LoadOrGetContent<SpriteFont>("Fonts/JuraBig");
             Vector2 nameLength = font.MeasureString(mNodeName);
-            // A new target is made on every regeneration and the old one is not disposed here.
+            // A new target is made on every regeneration, so the old one is disposed first.
+            if (mRenderTarget != null)
+                mRenderTarget.Dispose();
             mRenderTarget = new RenderTarget2D(
                 Hackwork.GraphicsDevice,
                 (int)nameLength.X > 2048 ? 2048 : (int)nameLength.X,

@@ -219,6 +219,8 @@ namespace Hackwork.GameObjects
         #region CopyToVertexBuffers-------------------
         private void CopyToVertexBuffers()
         {
+            foreach (VertexBuffer b in mVertexBuffers)
+                b.Dispose();
             mVertexBuffers.Clear();
 
             foreach (VertexPositionColor[] a in mVertices)

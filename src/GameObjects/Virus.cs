@@ -171,6 +171,7 @@ namespace Hackwork.GameObjects
                 mAttackedViruses.Clear();
                 Die(true);
                 GameScreen.Entities.Remove(this);
+                return;
             }
 
             // A new route leg is started only after the current roll finishes, so each leg plays
@@ -182,7 +183,7 @@ namespace Hackwork.GameObjects
             }
             else if (mDestinationNode != null)
             {
-                // Route entries are (x, y, cost of the leg that reaches this point). A leg needs
+                // Route entries are (x, y, cost of the leg that leaves this point). A leg needs
                 // the current and the next entry.
                 if (mVectorList != null && mVectorList.Count > mListCount + 1)
                 {

@@ -206,8 +206,7 @@ namespace Hackwork.GameObjects
         }
 
         /// <summary>
-        /// Picks the topmost virus with no destination yet, but always removes the list's last
-        /// entry, whichever virus was picked.
+        /// Picks the topmost virus with no destination yet and removes it from its tower.
         /// </summary>
         Virus SendVirus(Node targetNode, OsType os)
         {
@@ -229,7 +228,7 @@ namespace Hackwork.GameObjects
             GameScreen.PathFinder.AddTask(mLastArc, targetNode.Position, virus);
 
             mVirusesToSend.Add(virus);
-            mViruses[os].RemoveAt(VirusCount(os) - 1);
+            mViruses[os].Remove(virus);
             GameScreen.Entities.Add(virus);
             return virus;
         }

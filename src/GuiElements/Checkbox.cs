@@ -59,7 +59,7 @@ namespace Hackwork.GuiElements {
 
         public string Label {
             get { return mLabel; }
-            set { mLabel = value; }
+            set { mLabel = value; FitButtonSizeToText(); }
         }
 
         private string Font {
@@ -102,8 +102,8 @@ namespace Hackwork.GuiElements {
             // with only while Font stays empty.
             SpriteFont label = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
 
-            Hackwork.SpriteBatch.Draw(check, Position, Color.White);
-            Hackwork.SpriteBatch.DrawString(label, mLabel, Position + new Vector2(22, 0), Color.White);
+            Hackwork.SpriteBatch.Draw(check, Origin + Position, Color.White);
+            Hackwork.SpriteBatch.DrawString(label, mLabel, Origin + Position + new Vector2(22, 0), Color.White);
         }
 
         public override void UnloadContent() {
@@ -113,8 +113,7 @@ namespace Hackwork.GuiElements {
 
         public bool ReceiveMouseEvent(MouseEvent e, MouseState s) {
             if (e == MouseEvent.MouseSingleClickLeft) {
-                // The hit area covers the box and the label, offset by Origin, while Draw places
-                // them at Position without Origin.
+                // The hit area covers the box and the label, offset by Origin as in Draw.
                 Rectangle r = new Rectangle((int)(Origin.X + Position.X), (int)(Origin.Y + Position.Y),
                                             (int)Dimension.X, (int)Dimension.Y);
                 if (r.Contains(s.X, s.Y)) {

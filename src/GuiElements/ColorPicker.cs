@@ -79,11 +79,9 @@ namespace Hackwork.GuiElements
                 mChanged = true;
             }
 
-            // A 1x1 texture of the chosen colour, stretched over the picker's rectangle. A new one
-            // is created on every draw.
-            Texture2D dummyTexture = new Texture2D(Hackwork.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-            dummyTexture.SetData(new Color[] { sColors[mColorIndex] });
-            Hackwork.SpriteBatch.Draw(dummyTexture, new Rectangle((int)Position.X, (int)Position.Y, (int)Dimension.X, (int)Dimension.Y), Color.White);
+            // The white pixel tinted with the chosen colour, stretched over the picker's rectangle.
+            Texture2D dummyTexture = Screen.LoadOrGetContent<Texture2D>("Textures/WhitePixel");
+            Hackwork.SpriteBatch.Draw(dummyTexture, new Rectangle((int)Position.X, (int)Position.Y, (int)Dimension.X, (int)Dimension.Y), sColors[mColorIndex]);
         }
 
         public override void UnloadContent()

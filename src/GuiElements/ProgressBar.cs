@@ -78,6 +78,8 @@ namespace Hackwork.GuiElements
 			this.Dimension = dimension;
 			// Despite the note, the value is a fraction: 0.5 fills half the width.
 			this.Percentage = percentage;//in Percent
+			// The right color fills the rest of the bar.
+			this.Percentages = new float[] { mPercentages[0], 1.0f - mPercentages[0] };
 			this.Colors = new Color[2];
 			this.Colors[0] = leftColor;
 			this.Colors[1] = rightColor;
@@ -89,14 +91,14 @@ namespace Hackwork.GuiElements
 			if (mColors.Length < mPercentages.Length)
 				return;
 
-			int offset =(int) this.Position.X;
+			int offset =(int)(this.Origin.X + this.Position.X);
 			for (int i = 0; i < mPercentages.Length; i++) {
 				
-				// With X=100, width 200 and percentages {0.25, 0.5}, segments span 100..150 and
-				// 150..250.
+				// With Origin.X+X=100, width 200 and percentages {0.25, 0.5}, segments span 100..150
+				// and 150..250.
 				int newOffset =(int)(offset + this.mPercentages [i] * this.Dimension.X);
 				
-				this.Hackwork.SpriteBatch.Draw(Screen.LoadOrGetContent<Texture2D>(mTextureName), new Rectangle(offset, (int)this.Position.Y, newOffset-offset, (int)this.Dimension.Y), mColors[i]);
+				this.Hackwork.SpriteBatch.Draw(Screen.LoadOrGetContent<Texture2D>(mTextureName), new Rectangle(offset, (int)(this.Origin.Y + this.Position.Y), newOffset-offset, (int)this.Dimension.Y), mColors[i]);
 
 				offset = newOffset;
 			}

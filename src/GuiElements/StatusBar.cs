@@ -116,6 +116,7 @@ namespace Hackwork.GuiElements
             set
             {
                 this.mTexture = this.Screen.LoadOrGetContent<Texture2D>(value);
+                this.mTextureName = value;
             }
         }
 

@@ -198,7 +198,7 @@ namespace Hackwork.GuiElements
                         float cellX = CellAlignment == TableAlign.Left ? 0 : (CellAlignment == TableAlign.Right ? free : free / 2);
                         // Cells draw and are hit at their own Origin + Position; the table's
                         // Origin + Position goes into the Position of cells, whose Origin stays
-                        // zero, because Checkbox, ColorPicker and ToolTip draw at Position alone.
+                        // zero, because ColorPicker and ToolTip draw at Position alone.
                         e.Position = new Vector2(x + cellX, y + (heights[r] - e.Dimension.Y) / 2);
                         e.Draw();
                     }

@@ -193,9 +193,8 @@ namespace Hackwork.GuiElements
 			Texture2D cornerTextureRight = this.Screen.LoadOrGetContent<Texture2D>(CornerTextureRight);
 			Texture2D lineTextureTop = this.Screen.LoadOrGetContent<Texture2D>(LineTextureTop);
 			Texture2D lineTextureLeft = this.Screen.LoadOrGetContent<Texture2D>(LineTextureLeft);
-			// A new 1x1 white texture is built on every draw and used only for the fill rectangle.
-			Texture2D middlePixel = new Texture2D(this.Hackwork.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-			middlePixel.SetData<Color>(new[] { new Color(255, 255, 255) });
+			// The 1x1 white texture is used only for the fill rectangle.
+			Texture2D middlePixel = this.Screen.LoadOrGetContent<Texture2D>("Textures/WhitePixel");
 
 			Vector2 tlStart = new Vector2((int)Position.X, (int)Position.Y);
 			Vector2 tlStartEndX = new Vector2((int)(Position.X + cornerTextureLeft.Width), (int)Position.Y);

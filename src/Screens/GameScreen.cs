@@ -120,7 +120,7 @@ namespace Hackwork.Screens
 
                         int vertexDataSize = part.NumVertices * stride / 4;
                         float[] vertexData = new float[vertexDataSize];
-                        part.VertexBuffer.GetData(vertexData);
+                        part.VertexBuffer.GetData(part.VertexOffset * stride, vertexData, 0, vertexDataSize, 4);
                         for (int i = 0; i < vertexDataSize; i += stride / 4)
                         {
                             Vector3 p = Vector3.Transform(new Vector3(vertexData[i], vertexData[i + 1], vertexData[i + 2]), mesh.ParentBone.Transform);
@@ -183,6 +183,7 @@ namespace Hackwork.Screens
                 mSkills.Add(s);
             }
 
+            if (playAnimation)
             {
                 string picture = s.Image;
                 mSkillGetImage = new ImageBox(Hackwork, this, picture);
@@ -635,11 +636,13 @@ namespace Hackwork.Screens
                 if (root == null)
                     return null;
                 Directory.CreateDirectory(root);
-                FileStream streamread = File.Open(savegame, FileMode.Open, FileAccess.Read);
-                BinaryFormatter formatter = new BinaryFormatter();
-                formatter.SurrogateSelector = new SerializationSurrogates();
-                GameScreen gs = (GameScreen)formatter.Deserialize(streamread);
-                streamread.Close();
+                GameScreen gs;
+                using (FileStream streamread = File.Open(savegame, FileMode.Open, FileAccess.Read))
+                {
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.SurrogateSelector = new SerializationSurrogates();
+                    gs = (GameScreen)formatter.Deserialize(streamread);
+                }
                 if (!gs.Unserialized(h))
                     return null;
                 return gs;
@@ -658,16 +661,18 @@ namespace Hackwork.Screens
                 if (root == null)
                     return;
                 Directory.CreateDirectory(root);
-                if (File.Exists(savegame))
-                    File.Delete(savegame);
                 MemoryStream streammemory = new MemoryStream();
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.SurrogateSelector = new SerializationSurrogates();
                 formatter.Serialize(streammemory, screen);
-                FileStream streamwrite = new FileStream(savegame, FileMode.Create);
-                byte[] data = streammemory.ToArray();
-                streamwrite.Write(data, 0, data.Length);
-                streamwrite.Close();
+                // The old save goes only once the new one is made.
+                if (File.Exists(savegame))
+                    File.Delete(savegame);
+                using (FileStream streamwrite = new FileStream(savegame, FileMode.Create))
+                {
+                    byte[] data = streammemory.ToArray();
+                    streamwrite.Write(data, 0, data.Length);
+                }
             }
             catch (System.IO.IOException)
             {

@@ -163,10 +163,9 @@ namespace Hackwork.Screens
 				// below.
 				TimeSpan timeBetween = Hackwork.GameTime.TotalGameTime - mLastTime;
 				mRealPassedTime = timeBetween;
-				// Only the millisecond component is used, so a gap of a second or more loses its
-				// whole seconds; the result is scaled by the game speed.
+				// The whole gap, scaled by the game speed.
 				mPassedTime = TimeSpan.FromMilliseconds(
-					timeBetween.Milliseconds * Hackwork.GameSettings.mGameSpeedFactor);
+					timeBetween.TotalMilliseconds * Hackwork.GameSettings.mGameSpeedFactor);
 			}
 
 			// Updated while covered too, so uncovering does not produce one large time step.
