@@ -74,6 +74,9 @@ namespace Hackwork.Tests
                 h.GameSettings.mGameSpeedFactor = 10;
                 GameScreen g = StartSkirmish(h, 1);
                 Assert.All(g.PlayerBases, b => Assert.True(System.Math.Abs(b.Position.Length() - 250) <= 1 && b.ConnectedNodes.Count > 0));
+                // The player's base starts with five viruses of each system, an AI's with ten.
+                Assert.Equal(new[] { 5, 10 }, g.PlayerBases.Select(b => b.Viruses[OsType.Windows].Count));
+                Assert.All(g.PlayerBases, b => Assert.Equal(3 * b.Viruses[OsType.Windows].Count, b.TotalVirusCount));
 
                 Node own = g.PlayerBases[0];
                 Node target = own.ConnectedNodes.Where(n => n.ConnectedNodes.Count < n.Connectivity).OrderBy(n => n.TotalVirusCount).First();

@@ -7,6 +7,7 @@ using Hackwork.GameObjects;
 using Hackwork.GuiElements;
 using Hackwork.Screens;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Hackwork.Tests
@@ -96,8 +97,12 @@ namespace Hackwork.Tests
                 TestGame.Click(h, TestGame.Field<Button>(settings, "mGoBack"));
                 TestGame.Click(h, TestGame.Field<Button>(menu, "mExitButton"));
                 Assert.Empty(TestGame.Screens(h));
-                // What MonoGame does once the exit asked for by the screen manager ends its loop: settings are saved.
+                // What MonoGame does once the exit asked for by the screen manager ends its loop: settings are saved,
+                // without APPDATA, as on Linux, in the user's application data folder.
+                Environment.SetEnvironmentVariable("APPDATA", null);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
                 typeof(Game).GetMethod("DoExiting", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(h, null);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             }
             using (Hackwork h = TestGame.Start(appData))
             {
@@ -143,6 +148,53 @@ namespace Hackwork.Tests
                 TestGame.Frames(h);
                 TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mMainMenuBtn"));
                 Assert.Equal(new Screen[] { menu }, TestGame.Screens(h));
+            }
+        }
+
+        /// <summary>
+        /// The graphics resources MonoGame has made and not yet released.
+        /// </summary>
+        static int GraphicsResources(Hackwork h)
+        {
+            return TestGame.Field<List<WeakReference>>(h.GraphicsDevice, "_resources").Count;
+        }
+
+        [Fact]
+        public void ColourPickersAndTheInstructorDrawWithoutANewTextureEachFrame()
+        {
+            using (Hackwork h = TestGame.Start())
+            {
+                Screen menu = TestGame.Top(h);
+                TestGame.Click(h, TestGame.Field<Button>(menu, "mSkirmishButton"));
+                int made = GraphicsResources(h);
+                TestGame.Frames(h, 10);
+                Assert.Equal(made, GraphicsResources(h));
+
+                TestGame.Click(h, TestGame.Field<Button>(TestGame.Top(h), "mBackBtn"));
+                TestGame.Click(h, TestGame.Field<List<Button>>(menu, "mCampaignButtons")[0], 10);
+                made = GraphicsResources(h);
+                TestGame.Frames(h, 10);
+                Assert.Equal(made, GraphicsResources(h));
+            }
+        }
+
+        [Fact]
+        public void TwoColourBarShowsBothColoursFromItsOrigin()
+        {
+            using (Hackwork h = TestGame.Start())
+            {
+                ProgressBar bar = new ProgressBar(h, TestGame.Top(h), Vector2.Zero, new Vector2(100, 4), Color.Red, Color.Blue, 0.4f);
+                bar.Origin = new Vector2(10, 0);
+                RenderTarget2D target = new RenderTarget2D(h.GraphicsDevice, 120, 4);
+                h.GraphicsDevice.SetRenderTarget(target);
+                h.GraphicsDevice.Clear(Color.Black);
+                h.SpriteBatch.Begin();
+                bar.Draw();
+                h.SpriteBatch.End();
+                h.GraphicsDevice.SetRenderTarget(null);
+                Color[] pixels = new Color[120 * 4];
+                target.GetData(pixels);
+                Assert.Equal(new[] { Color.Black, Color.Red, Color.Blue, Color.Black }, new[] { 5, 30, 80, 115 }.Select(x => pixels[x]));
             }
         }
 

@@ -65,6 +65,96 @@ namespace Hackwork.Tests
             }
         }
 
+        private static void AssertNear(Vector3 expected, Vector3 actual)
+        {
+            Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
+        }
+
+        [Fact]
+        public void FramesComposeTurnsAndFaceEveryDirection()
+        {
+            // a's turn, then b's: the yawed forward -X stays on the X axis while the up turns to +Z.
+            Frame yaw = Frame.Origin;
+            yaw.RotateWorld(Vector3.UnitY, MathHelper.PiOver2);
+            Frame pitch = Frame.Origin;
+            pitch.RotateWorld(Vector3.UnitX, MathHelper.PiOver2);
+            Frame both = yaw + pitch;
+            AssertNear(-Vector3.UnitX, both.Forward);
+            AssertNear(Vector3.UnitZ, both.Up);
+
+            // A turned and tilted frame faces a world direction.
+            Frame f = Frame.Origin;
+            f.RotateWorld(Vector3.UnitY, MathHelper.ToRadians(1));
+            f.RotateLocal(Vector3.UnitX, 0.3f);
+            Vector3 to = Vector3.Normalize(new Vector3(1, 0.5f, 2));
+            f.Forward = to;
+            AssertNear(to, f.Forward);
+
+            // Straight back, as a virus rolling south from a new frame.
+            Frame back = Frame.Origin;
+            back.Forward = Vector3.UnitZ;
+            AssertNear(Vector3.UnitZ, back.Forward);
+
+            // Its own direction at another length, where rounding puts the cosine above one.
+            Frame same = Frame.Origin;
+            same.RotateWorld(Vector3.UnitY, MathHelper.ToRadians(1));
+            Vector3 ahead = same.Forward;
+            same.Forward = ahead * 3;
+            AssertNear(ahead, same.Forward);
+        }
+
+        [Fact]
+        public void ASentVirusLeavesItsTowerAndTheOneAboveItStays()
+        {
+            using (Hackwork h = TestGame.Start())
+            {
+                GameScreen g = TestGame.StartSkirmish(h);
+                Node own = g.PlayerBases[0];
+                List<Virus> tower = own.Viruses[OsType.Windows];
+                Virus top = tower.Last();
+                // A virus put back after its path lookup failed keeps its destination, so the one below it is sent.
+                top.Destination = own.ConnectedNodes[0];
+                Virus sent = Assert.Single(TestGame.Field<VirusCollection>(own, "mVirusCollection").SendViruses(own.ConnectedNodes[0], new List<int> { 0, 0, 1 }));
+                Assert.NotSame(top, sent);
+                Assert.DoesNotContain(sent, tower);
+                Assert.Contains(top, tower);
+            }
+        }
+
+        [Fact]
+        public void AVirusThatDiesInACollisionAtItsDestinationAttacksItNoMore()
+        {
+            using (Hackwork h = TestGame.Start())
+            {
+                GameScreen g = TestGame.StartSkirmish(h);
+                Node n = NearestNeutral(g);
+                int defenders = n.TotalVirusCount;
+                Virus attacker = new Virus(h, g, n.Position, OsType.Windows, null);
+                attacker.LoadContent();
+                attacker.Destination = n;
+                attacker.AttackedViruses.Add(new Virus(h, g, n.Position, OsType.Linux, null));
+                attacker.Update();
+                Assert.True(attacker.IsDead);
+                Assert.Equal(-1, n.Owner);
+                Assert.Equal(defenders, n.TotalVirusCount);
+            }
+        }
+
+        [Fact]
+        public void APanKeepsThroughAZoomInTheSameInputPass()
+        {
+            using (Hackwork h = TestGame.Start())
+            {
+                GameScreen g = TestGame.StartSkirmish(h);
+                g.Camera.SetLookPointInYPlane(Vector2.Zero);
+                // The mouse on the window's top edge pans the view.
+                g.Camera.ReceiveMouseEvent(MouseEvent.MouseReleasedLeft, new MouseState(400, 0, 0, ButtonState.Released,
+                    ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+                g.Camera.Zoom(1);
+                Assert.True(g.Camera.LookPointInXzPlane.Length() > 1);
+            }
+        }
+
         [Fact]
         public void ScanGrowsTheNeighboursOfTheClickedNode()
         {
@@ -73,8 +163,12 @@ namespace Hackwork.Tests
                 GameScreen g = TestGame.StartSkirmish(h);
                 Node n = NearestNeutral(g);
                 int links = n.ConnectedNodes.Count;
+                List<VertexBuffer> roads = new List<VertexBuffer>(TestGame.Field<List<VertexBuffer>>(TestGame.Field<object>(g.Graph, "mVertexBufferManager"), "mVertexBuffers"));
                 Assert.True(UseSkill(h, g, 0, n.Position));
                 Assert.True(n.ConnectedNodes.Count > links);
+                // The new roads rebuild the road buffers, and the old ones are released.
+                h.RunOneFrame();
+                Assert.All(roads, b => Assert.True(b.IsDisposed));
                 Assert.Equal(0, g.Skills[0].Amount);
                 Assert.Equal(1, g.Gamestats.SkillsUsed);
             }

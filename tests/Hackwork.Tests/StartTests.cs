@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using Hackwork.Screens;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Hackwork.Tests
@@ -15,6 +16,12 @@ namespace Hackwork.Tests
                 Assert.IsType<MainMenuScreen>(TestGame.Top(h));
                 Assert.Equal(800, h.GraphicsDevice.PresentationParameters.BackBufferWidth);
                 Assert.Equal(600, h.GraphicsDevice.PresentationParameters.BackBufferHeight);
+
+                // The music plays from the start, and once stopped it stays stopped.
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                h.SoundManager.StopBackgroundMusic();
+                TestGame.Frames(h);
+                Assert.Equal(MediaState.Stopped, MediaPlayer.State);
             }
         }
 
