@@ -165,7 +165,6 @@ namespace Hackwork.Screens
             // Slider 0..100 maps to scroll factor 0.5..2.0; factor 1.25 gives 50.
             mScrollSpeedSlider.Value = (int)(((Hackwork.GameSettings.mCameraScroolSpeedFactor - .5f) / 1.5f) * 100);
             mFullscreenCheckbox.Checked = Hackwork.GameSettings.mFullscreenMode;
-            mPrivacyMode.Checked = Hackwork.GameSettings.mPrivacyMode;
         }
 
         /// <summary>
