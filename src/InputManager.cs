@@ -279,9 +279,11 @@ namespace Hackwork {
         /// Update keyboard event handling
         /// </summary>
         private void UpdateKeyboard() {
-            // If there are no receiver, the return
-            if (mKeyboardReceivers.Count == 0)
+            // If there are no receiver, keep the keyboard state and return
+            if (mKeyboardReceivers.Count == 0) {
+                mLastKeyboardState = Keyboard.GetState();
                 return;
+            }
 
             // Iterate over all Z-layers
             for (int i = mKeyboardReceivers[0].Layer; i <= mKeyboardReceivers[mKeyboardReceivers.Count - 1].Layer; ++i) {
