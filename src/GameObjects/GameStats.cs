@@ -189,8 +189,7 @@ namespace Hackwork.GameObjects
         /// </summary>
         public static string GetDefaultPath()
         {
-            var appData = Environment.GetEnvironmentVariable("APPDATA") ?? Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            return appData + "/Hackwork/stats.xml";
+            return Path.GetDirectoryName(GameSettings.GetDefaultSettingsPath()) + "/stats.xml";
         }
     }
 }
