@@ -90,8 +90,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                // 0xd6d8 is 55000, the same scale as the 46000f and 50000f given to other steps.
-                return new InstructionStep("Now that you know how to control the camera, you can already start hacking! Click on your own base-node, then right-click on one of the nodes beside it. This will send all viruses that you have at your base to the other node. Note however, that smartphones and desktop computers are a lot easier to take than servers. So you might want to start with them first.", 20f, 0xd6d8L, null, null, null, null, null, true);
+                return new InstructionStep("Now that you know how to control the camera, you can already start hacking! Click on your own base-node, then right-click on one of the nodes beside it. This will send all viruses that you have at your base to the other node. Note however, that smartphones and desktop computers are a lot easier to take than servers. So you might want to start with them first.", 20f, 55000f, null, null, null, null, null, true);
             }
         }
 
@@ -107,8 +106,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                // 0xea60 is 60000.
-                return new InstructionStep("Press 'M' for the Minimap. You can return from Minimap by scrolling or pressing 'H'. \n'H' takes you back to your Homebase. \nGive it a try, then take your next node.", 20f, 0xea60L, null, null, null, null, null, true);
+                return new InstructionStep("Press 'M' for the Minimap. You can return from Minimap by scrolling or pressing 'H'. \n'H' takes you back to your Homebase. \nGive it a try, then take your next node.", 20f, 60000f, null, null, null, null, null, true);
             }
         }
 
@@ -116,7 +114,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Wow, did you see that? Taking this node gave you a special ability: the Scan-Skill. Use it by clicking on the Scan-button in the status bar. Use the Scan-Skill on one of the border-nodes of the map to detect what's coming behind it and what you can expect when you take that node.", 20f, 0xea60L, null, null, null, null, null, true);
+                return new InstructionStep("Wow, did you see that? Taking this node gave you a special ability: the Scan-Skill. Use it by clicking on the Scan-button in the status bar. Use the Scan-Skill on one of the border-nodes of the map to detect what's coming behind it and what you can expect when you take that node.", 20f, 60000f, null, null, null, null, null, true);
             }
         }
 
@@ -140,8 +138,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                // 0xc350 is 50000.
-                return new InstructionStep("Oh gosh! This is the rare zeroday exploit. You will only see one of those very rarely. But when you get it, it can turn around whole matches. Use this skill on an opponent node or a neutral node to immediately take it over. Your botnet ain't gonna build itself, eh?", 20f, 0xc350L, null, null, null, null, null, true);
+                return new InstructionStep("Oh gosh! This is the rare zeroday exploit. You will only see one of those very rarely. But when you get it, it can turn around whole matches. Use this skill on an opponent node or a neutral node to immediately take it over. Your botnet ain't gonna build itself, eh?", 20f, 50000f, null, null, null, null, null, true);
             }
         }
 
@@ -149,8 +146,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                // 0x3a98 is 15000.
-                return new InstructionStep("Looks like you have learned the basics of the game. I guess it's time to take your first mission.", 20f, 0x3a98L, null, null, null, null, null, true);
+                return new InstructionStep("Looks like you have learned the basics of the game. I guess it's time to take your first mission.", 20f, 15000f, null, null, null, null, null, true);
             }
         }
 
@@ -158,9 +154,8 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                // 0xafc8 is 45000. This is the only step here that passes false as the last
-                // argument.
-                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe have a mission for you, newbie. Head over to the second campaign to get your first assignment.", 20f, 0xafc8L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                // This is the only step here that passes false as the last argument.
+                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe have a mission for you, newbie. Head over to the second campaign to get your first assignment.", 20f, 45000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign1Anonymous1", 0f, 0f);
                 }), null, null, "Textures/anonymous", "Anonymous", false);
             }
@@ -171,7 +166,7 @@ namespace Hackwork.GameObjects
             get
             {
                 // Zooms out and starts the voice line in one delegate, so both happen together.
-                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe want you to join our legion. But first, you have to prove yourself.", 20f, 0x7530L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("We are Anonymous. We are Legion. We do not forgive. We do not forget. Expect us.\nWe want you to join our legion. But first, you have to prove yourself.", 20f, 30000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.GameScreen.Camera.Zoom(-30f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Intro1", 0f, 0f);
                 }), null, null, "Textures/anonymous", "Anonymous", true);
@@ -184,7 +179,7 @@ namespace Hackwork.GameObjects
             {
                 // Empty text and the same 4000 as the FlyTo duration below, so this step carries
                 // only the camera move; if one is changed, the other may need to follow.
-                return new InstructionStep("", 20f, 4000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("", 20f, 4000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Reads p.TargetNode, so the target must be set before this step is built into
                     // a run; every later step that uses TargetNode relies on the same thing.
                     p.GameScreen.Camera.FlyTo(p.TargetNode.Position, 4000.0, 20f);
@@ -196,7 +191,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("This will be your first real target. We've decided to submit an application to the Ubuntu App Showdown. Chances for winning are pretty bad. So it's your job to \"fine tune\" our votes and make us win.", 20f, 60000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("This will be your first real target. We've decided to submit an application to the Ubuntu App Showdown. Chances for winning are pretty bad. So it's your job to \"fine tune\" our votes and make us win.", 20f, 60000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Intro3", 0f, 0f);
                 }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.FlyAroundNode(p.TargetNode);
@@ -208,7 +203,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Now get ready to hack. Let's see if you can do that. We could really use that new bunch of machines...", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("Now get ready to hack. Let's see if you can do that. We could really use that new bunch of machines...", 20f, 30000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Flies back to the first player base over the same 4000.0 and 20f that
                     // Campaign2Intro2 uses to reach the target.
                     p.GameScreen.Camera.FlyTo(p.GameScreen.PlayerBases[0].Position, 4000.0, 20f);
@@ -221,7 +216,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Oh well.. Security seems to be a lot better here than I expected. I don't expect you to beat that. But if you want to try it anyway, you need to gather a huge army and try to establish many connections to the target so you can attack with as many viruses as possible at the same time. Also, the Virus-Booster skill can be helpful here...", 20f, 60000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("Oh well.. Security seems to be a lot better here than I expected. I don't expect you to beat that. But if you want to try it anyway, you need to gather a huge army and try to establish many connections to the target so you can attack with as many viruses as possible at the same time. Also, the Virus-Booster skill can be helpful here...", 20f, 60000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Intro5", 0f, 0f);
                 }), null, null, "Textures/anonymous", "Anonymous", true);
             }
@@ -231,7 +226,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Good job, sir. Now we will surely win!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("Good job, sir. Now we will surely win!", 20f, 30000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign2Outro1", 0f, 0f);
                 }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.FlyAroundNode(p.TargetNode);
@@ -245,7 +240,7 @@ namespace Hackwork.GameObjects
             {
                 // The {0} placeholder is not filled here; whoever shows this text has to format
                 // it, for instance with RandomUscParticipant().
-                return new InstructionStep("Looks like we were not the only ones who had that idea... The guys from {0} are trying the same strategy!There is only one option to rule them out: Hack their machines!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("Looks like we were not the only ones who had that idea... The guys from {0} are trying the same strategy!There is only one option to rule them out: Hack their machines!", 20f, 30000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Unlike the FlyTo used in the second campaign, this moves the camera to the
                     // target with JumpToNode at -30f before the fly-around.
                     p.JumpToNode(p.TargetNode, -30f);
@@ -260,7 +255,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("We have to win that contest!", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("We have to win that contest!", 20f, 30000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     // Same return flight to PlayerBases[0] as Campaign2Intro4.
                     p.GameScreen.Camera.FlyTo(p.GameScreen.PlayerBases[0].Position, 4000.0, 20f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign3Intro2", 0f, 0f);
@@ -272,7 +267,7 @@ namespace Hackwork.GameObjects
         {
             get
             {
-                return new InstructionStep("Excellent. Now the others have no chance and Hackwork will definitely win the contest...", 20f, 30000L, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
+                return new InstructionStep("Excellent. Now the others have no chance and Hackwork will definitely win the contest...", 20f, 30000f, new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
                     p.JumpToNode(p.TargetNode, -30f);
                     p.Hackwork.SoundManager.PlaySound("SoundEffects/Campaign/Campaign3Outro1", 0f, 0f);
                 }), new InstructionFunction(delegate (InstructionStep s, CampaignLogicProvider p) {
