@@ -238,11 +238,11 @@ namespace Hackwork.GameObjects
 			this.mLevel = level;
 			this.Hackwork = h;
 			this.GameScreen = screen;
-			this.mInstructor = new ToolTip (h, (Screen)screen);
-			this.mInstructorLabel = new Label (h, (Screen)screen);
+			this.mInstructor = new ToolTip (h, screen);
+			this.mInstructorLabel = new Label (h, screen);
 			this.mInstructor.Dimension = new Vector2 (300, 400);
 			this.mInstructions = new List<InstructionStep> ();
-			screen.InputManager.AddKeyboardReceiver (this, -1);
+			screen.InputManager.AddKeyboardReceiver (this, InputManager.Priority.PriorityHigh);
 
 
 
@@ -441,15 +441,15 @@ namespace Hackwork.GameObjects
 				}
 			} else if (this.mLevel == 3) {
 
-				bool lost = false;
+				bool aiHoldsNode = false;
 				// Check if node won.
 				foreach (Node n in this.GameScreen.Ais[0].OwnedNodes) {
 					if (n.Owner == 1) {
-						lost = true;
+						aiHoldsNode = true;
 						continue;
 					}
 				}
-				if (!lost && !this.IsGoalAchieved) {
+				if (!aiHoldsNode && !this.IsGoalAchieved) {
 					this.IsGoalAchieved = true;
 					this.mInstructions.Add (mInstructionProvider.Campaign3Outro1);
 					this.mInstructions.Add (mInstructionProvider.PlayerWon);

@@ -30,7 +30,7 @@ namespace Hackwork.GameObjects
 			if (!this.InExecution) {
 				this.Begin();
 				this.SetMouseCursor(0.07f);
-				this.GameScreen.InputManager.AddMouseReceiver(this, -1);
+				this.GameScreen.InputManager.AddMouseReceiver(this, InputManager.Priority.PriorityHigh);
 
 				this.InExecution = true;
 			}

@@ -42,9 +42,9 @@ namespace Hackwork.GameObjects
             {
                 Begin();
                 SetMouseCursor(0.06f);
-                // The receiver is registered at priority -1, while the camera uses 0. The clicks
+                // The receiver is registered at PriorityHigh, before the camera (0). The clicks
                 // handled here return true.
-                GameScreen.InputManager.AddMouseReceiver(this, -1);
+                GameScreen.InputManager.AddMouseReceiver(this, InputManager.Priority.PriorityHigh);
                 InExecution = true;
             }
         }
@@ -84,10 +84,6 @@ namespace Hackwork.GameObjects
             }
             return false;
         }
-
-        #endregion
-
-        #region IHackwork.GameObjects.IPositionable Members
 
         public float DistanceFromCamera()
         {

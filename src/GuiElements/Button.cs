@@ -50,7 +50,7 @@ namespace Hackwork.GuiElements {
             mIgnoreHover = false;
 
             // Registers with priority -1; UnloadContent must run to remove this registration.
-            Screen.InputManager.AddMouseReceiver(this, -1);
+            Screen.InputManager.AddMouseReceiver(this, InputManager.Priority.PriorityHigh);
         }
 
         public Button(Hackwork h, Screen s, string label, Vector2 position)
