@@ -20,7 +20,7 @@ namespace Hackwork.GameObjects
         /// <summary>
         /// Every achievement with its title and its description, in the order of the enum.
         /// </summary>
-        public static readonly List<Tuple<Achievement, string, string>> mAchievementContent =
+        public static readonly List<Tuple<Achievement, string, string>> sAchievementContent =
             new List<Tuple<Achievement, string, string>>
             {
                 Tuple.Create(Achievement.Quickstarter, "Quickstarter", "Take a node within the first ten seconds of a match."),
@@ -99,7 +99,7 @@ namespace Hackwork.GameObjects
         /// <summary>
         /// The number of nodes owned by any player, neutral ones left out.
         /// </summary>
-        public int AddNonneutralNodes()
+        public int CountNonneutralNodes()
         {
             return NodesOwnedByPlayer.Sum();
         }
@@ -109,7 +109,7 @@ namespace Hackwork.GameObjects
         /// </summary>
         public static ToolTip CreateAchievementToolTip(Achievement a, Hackwork h, Screen s)
         {
-            var content = mAchievementContent.Find(c => c.Item1 == a);
+            var content = sAchievementContent.Find(c => c.Item1 == a);
             var table = new Table(h, s);
             table.SetValueAt(0, 0, content.Item2);
             table.SetValueAt(0, 1, new Label(h, s, content.Item3, "Fonts/Jura", Color.White, 1f));

@@ -425,7 +425,7 @@ namespace Hackwork.GameObjects
 
             // The name texture is drawn by this callback outside Draw. UnloadContent must remove
             // it, or a discarded node keeps rendering.
-            Hackwork.TextureRenderer.AddRenderer(TextureRenderer);
+            Hackwork.TextureRenderer.AddRenderer(RenderNodeName);
         }
 
         /// <summary>
@@ -1079,14 +1079,14 @@ namespace Hackwork.GameObjects
 
         public void UnloadContent()
         {
-            Hackwork.TextureRenderer.RemoveRenderer(TextureRenderer);
+            Hackwork.TextureRenderer.RemoveRenderer(RenderNodeName);
         }
 
         /// <summary>
         /// Redraws the name texture only when the name changed or the GPU target was lost. The
         /// width is capped at 2048 pixels; the height is not capped.
         /// </summary>
-        private void TextureRenderer()
+        private void RenderNodeName()
         {
             // Need to regenerate node name stuff?
             if (!mNodeNameChanged && mRenderTarget != null && !mRenderTarget.IsContentLost)
@@ -1127,25 +1127,25 @@ namespace Hackwork.GameObjects
 
             mNodeNameChanged = false;
 
-            Vector3 v = new Vector3(mPosition.X, 0.1f, mPosition.Y);
+            Vector3 origin = new Vector3(mPosition.X, 0.1f, mPosition.Y);
             if (mNodeType == NodeType.Desktop)
             {
-                v.Z += 17;
+                origin.Z += 17;
             }
             else if (mNodeType == NodeType.Server)
             {
-                v.Z += 8;
+                origin.Z += 8;
             }
             else if (mNodeType == NodeType.Laptop)
             {
-                v.Z += 14;
+                origin.Z += 14;
             }
             else if (mNodeType == NodeType.Smartphone)
             {
-                v.Z += 5;
+                origin.Z += 5;
             }
 
-            mNodeNameQuad.Origin = v;
+            mNodeNameQuad.Origin = origin;
             // 20 pixels map to 1 world unit, so a 200x40 pixel name gives a 10x2 quad.
             mNodeNameQuad.Width = nameLength.X / 20;
             mNodeNameQuad.Height = nameLength.Y / 20;
@@ -1253,32 +1253,32 @@ namespace Hackwork.GameObjects
                     }
 
                     // neccessary für scrollen der node auswahl
-                    int virCount = mVirusCollection.VirusCount(OsType.Linux);
-                    int virCount1 = mVirusCollection.VirusCount(OsType.Windows);
-                    int virCount2 = mVirusCollection.VirusCount(OsType.Apple);
+                    int linuxCount = mVirusCollection.VirusCount(OsType.Linux);
+                    int windowsCount = mVirusCollection.VirusCount(OsType.Windows);
+                    int appleCount = mVirusCollection.VirusCount(OsType.Apple);
 
                     // A count of zero is clamped to 1 only to avoid dividing by zero in the scroll
                     // step. The real counts are still used for the selection below.
-                    if (virCount <= 0)
+                    if (linuxCount <= 0)
                     {
-                        virCount = 1;
+                        linuxCount = 1;
                     }
 
-                    if (virCount1 <= 0)
+                    if (windowsCount <= 0)
                     {
-                        virCount1 = 1;
+                        windowsCount = 1;
                     }
 
-                    if (virCount2 <= 0)
+                    if (appleCount <= 0)
                     {
-                        virCount2 = 1;
+                        appleCount = 1;
                     }
                     
                     // Scroll step in slider percent per unit: with 4 units each step is 25, so one
                     // scroll moves one unit. With more than 100 units integer division gives 0.
-                    mSlLinux.ActivateScrolling(100 / virCount);
-                    mSlWin.ActivateScrolling(100 / virCount1);
-                    mSlMac.ActivateScrolling(100 / virCount2);
+                    mSlLinux.ActivateScrolling(100 / linuxCount);
+                    mSlWin.ActivateScrolling(100 / windowsCount);
+                    mSlMac.ActivateScrolling(100 / appleCount);
 
                     // Integer math rounds down: a slider at 50 with 5 Linux units selects 2. The
                     // slider rewrites the selection every frame for an owned, selected node, which
@@ -1401,7 +1401,7 @@ namespace Hackwork.GameObjects
             }
 
             mVirusCollection.Unserialized(h);
-            Hackwork.TextureRenderer.AddRenderer(TextureRenderer);
+            Hackwork.TextureRenderer.AddRenderer(RenderNodeName);
             if (mSlLinux != null)
             {
                 mSlLinux.Unserialized(Hackwork);

@@ -8,7 +8,7 @@ using Hackwork.Screens;
 namespace Hackwork.GameObjects
 {
     /// <summary>
-    /// A search entry over arcs: NodeId is an arc index, Coords the point reached, and
+    /// A search entry over arcs: ArcId is the arc's index, Coords the point reached, and
     /// PredecessorOffset the index of this arc among its predecessor's adjacent arcs.
     /// </summary>
     class RouteNode : IComparable<RouteNode>
@@ -17,7 +17,7 @@ namespace Hackwork.GameObjects
 
         private float mHeuristic;
 
-        private int mNodeId;
+        private int mArcId;
 
         private RouteNode mPredecessor;
 
@@ -36,10 +36,10 @@ namespace Hackwork.GameObjects
             get { return mHeuristic; }
         }
 
-        public int NodeId
+        public int ArcId
         {
-            get { return mNodeId; }
-            set { mNodeId = value; }
+            get { return mArcId; }
+            set { mArcId = value; }
         }
 
         public RouteNode Predecessor
@@ -64,11 +64,11 @@ namespace Hackwork.GameObjects
         {
         }
 
-        public RouteNode(float tentativeCost, float heuristic, int nodeId, RouteNode predecessor, int predecessorOffset, Vector2 coords)
+        public RouteNode(float tentativeCost, float heuristic, int arcId, RouteNode predecessor, int predecessorOffset, Vector2 coords)
         {
             mTentativeCost = tentativeCost;
             mHeuristic = heuristic;
-            mNodeId = nodeId;
+            mArcId = arcId;
             mPredecessor = predecessor;
             mPredecessorOffset = predecessorOffset;
             mCoords = coords;
@@ -265,8 +265,8 @@ namespace Hackwork.GameObjects
                 return null;
             // The seed heuristic is plain distance while expansion uses distance*5, which makes
             // the search greedy rather than an exact shortest path.
-            RouteNode tmp = new RouteNode(0.0f, Vector2.Distance(from, to), idsTo[0], null, 0, to);
-            q.Insert(tmp);
+            RouteNode seed = new RouteNode(0.0f, Vector2.Distance(from, to), idsTo[0], null, 0, to);
+            q.Insert(seed);
             RouteNode terminalNode = null;
             int predecessorOffset = 0;
             List<Vector3> res = new List<Vector3>();
@@ -280,31 +280,31 @@ namespace Hackwork.GameObjects
  
                 // Arcs are also marked touched when pushed, so an arc enters the queue only once,
                 // apart from self-loops.
-                if (touched[actualNode.NodeId])
+                if (touched[actualNode.ArcId])
                     continue;
-                touched[actualNode.NodeId] = true;
+                touched[actualNode.ArcId] = true;
 
-                if (actualNode.NodeId == idsFrom[0])
+                if (actualNode.ArcId == idsFrom[0])
                 {
                     terminalNode = actualNode;
                     break;
                 }
 
-                List<int> offsets = mScreen.Graph.GetAdjacenctArcs(actualNode.NodeId);
+                List<int> offsets = mScreen.Graph.GetAdjacenctArcs(actualNode.ArcId);
                 if (offsets.Count == 0)
                     return null;
 
                 int offsetIndex = 0;
                 foreach (int i in offsets)
                 {
-                    if (touched[i] && i != actualNode.NodeId)
+                    if (touched[i] && i != actualNode.ArcId)
                         continue;
                     touched[i] = true;
                     HalfSeg h = mScreen.Graph.GetArc(i);
                     float heuristic = Vector2.Distance(h.Heading, from) * 5.0f;
-                    int newNodeId = mScreen.Graph.GetFirstAdjacentArc((int)h.Heading.X, (int)h.Heading.Y);
-                    RouteNode routeNode = new RouteNode(actualNode.TentativeCost + h.Cost, heuristic, newNodeId, actualNode, offsetIndex, h.Heading);
-                    if(newNodeId != -1)
+                    int newArcId = mScreen.Graph.GetFirstAdjacentArc((int)h.Heading.X, (int)h.Heading.Y);
+                    RouteNode routeNode = new RouteNode(actualNode.TentativeCost + h.Cost, heuristic, newArcId, actualNode, offsetIndex, h.Heading);
+                    if(newArcId != -1)
                         q.Insert(routeNode);
                     offsetIndex++;   
                 }
@@ -321,7 +321,7 @@ namespace Hackwork.GameObjects
            
             // The first point's arc is never charged. Later points add costIncrease to the graph
             // arc, which makes following viruses spread to other routes.
-            bool turboBoostBonus = true;
+            bool isFirstPoint = true;
             while (terminalNode != null)
             {
                 // Z stores the cost of the single leg, or the full cost for the seed entry, which
@@ -330,11 +330,11 @@ namespace Hackwork.GameObjects
                 if (terminalNode.Predecessor != null)
                     costDiff = terminalNode.TentativeCost - terminalNode.Predecessor.TentativeCost;
                 res.Add(new Vector3(terminalNode.Coords, costDiff));
-                if (turboBoostBonus == false)
-                    mScreen.Graph.IncreaseCostWithoutColor(terminalNode.NodeId + predecessorOffset, costIncrease);
+                if (isFirstPoint == false)
+                    mScreen.Graph.IncreaseCostWithoutColor(terminalNode.ArcId + predecessorOffset, costIncrease);
 
                 predecessorOffset = terminalNode.PredecessorOffset;
-                turboBoostBonus = false;
+                isFirstPoint = false;
                 terminalNode = terminalNode.Predecessor;
             }
             return res;

@@ -206,7 +206,7 @@ namespace Hackwork.GuiElements
             {
                 // Each player's share of all non-neutral nodes. If that total is zero, float
                 // division gives NaN or infinity rather than throwing.
-                percentages[i] = nodes[i] / (float)GameScreen.Gamestats.AddNonneutralNodes();
+                percentages[i] = nodes[i] / (float)GameScreen.Gamestats.CountNonneutralNodes();
             }
 
             this.mProgressBar.Percentages = percentages;

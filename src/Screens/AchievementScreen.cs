@@ -36,7 +36,7 @@ namespace Hackwork.Screens
 
             GameStats stats = GameStats.Read(null, GameStats.GetDefaultPath());
 
-            foreach (var instance in GameStats.mAchievementContent)
+            foreach (var instance in GameStats.sAchievementContent)
             {
                 var toolTip = GameStats.CreateAchievementToolTip(instance.Item1, Hackwork, this);
                 // Achievements not yet done get a gray border and never flicker.

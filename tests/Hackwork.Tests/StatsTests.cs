@@ -124,7 +124,7 @@ namespace Hackwork.Tests
                 Assert.Equal(Enum.GetValues(typeof(Achievement)).Length, shown.Count);
                 for (int i = 0; i < shown.Count; ++i)
                 {
-                    Tuple<Achievement, string, string> a = GameStats.mAchievementContent[i];
+                    Tuple<Achievement, string, string> a = GameStats.sAchievementContent[i];
                     Assert.Equal(a.Item2, ((Label)((Table)shown[i].Label).GetValueAt(0, 0)).Text);
                     Assert.Equal(earned.Contains(a.Item1) ? Color.White : Color.Gray, shown[i].BorderColor);
                 }
