@@ -170,20 +170,20 @@ namespace Hackwork
 			}
 			set
 			{
-				Vector3 s = value;
-				s.Normalize();
+				Vector3 direction = value;
+				direction.Normalize();
 
 				// Exact float equality only; a nearly equal direction still goes on to the acos
 				// below.
-				if(s == Forward)
+				if(direction == Forward)
 					return;
 
 				// Dot of two unit vectors is the cosine of the angle between them, e.g. 0 gives
 				// pi/2. Rounding can push it just past 1 or -1, where acos has no value.
-				var angle =(float) Math.Acos(MathHelper.Clamp(Vector3.Dot(Forward,s), -1f, 1f));
+				var angle =(float) Math.Acos(MathHelper.Clamp(Vector3.Dot(Forward,direction), -1f, 1f));
 				// Cross of opposite vectors is zero, so turning by exactly 180 degrees turns about
 				// the up vector instead.
-				var axis = Vector3.Cross(Forward,s);
+				var axis = Vector3.Cross(Forward,direction);
 				if(axis == Vector3.Zero)
 					axis = Up;
 				axis.Normalize();
@@ -245,11 +245,11 @@ namespace Hackwork
 			}
 			set
 			{
-				Matrix toDef = value;
-				mPosition = toDef.Translation;
+				Matrix rotation = value;
+				mPosition = rotation.Translation;
 				// Zeroes the translation row so only rotation reaches the quaternion conversion.
-				toDef.Translation = toDef.Translation - toDef.Translation;
-				mRotation = Quaternion.CreateFromRotationMatrix(toDef);
+				rotation.Translation = rotation.Translation - rotation.Translation;
+				mRotation = Quaternion.CreateFromRotationMatrix(rotation);
 			}
 		}
 

@@ -38,8 +38,8 @@ namespace Hackwork.GameObjects
             
             mBackupViruses = new Dictionary<Node, List<Virus>>();
             
-            int levelInt = level.GetHashCode();
-            // The delay between actions in milliseconds grows with the enum's hash code and is
+            int levelInt = (int)level;
+            // The delay between actions in milliseconds grows with the level value and is
             // offset by 20 ms per player number, so opponents of equal level do not act on the
             // same frame.
             mTimeActivity = levelInt * 5000 + aiPlayerNumber * 20;
@@ -127,7 +127,7 @@ namespace Hackwork.GameObjects
         private List<Pair<Node, float>> GetSuitableNodes()
         {
             List<Pair<Node, float>> ratedNodes = new List<Pair<Node, float>>();
-            float distance;
+            float mapDiagonal;
             float rating;
 
             // The totals are rebuilt on every rating pass and read afterwards by DoAiAction.
@@ -146,14 +146,14 @@ namespace Hackwork.GameObjects
                     {
                         // The diagonal of the graph bounds normalises distances, so each distance
                         // term stays near the 0..1 range before weighting.
-                        distance = Vector2.Distance(
+                        mapDiagonal = Vector2.Distance(
                             new Vector2(mGameScreen.Graph.XMin, mGameScreen.Graph.YMin),
                             new Vector2(mGameScreen.Graph.XMax, mGameScreen.Graph.YMax));
                         
                         // Nodes near the origin score up to 50, nodes near the first owned node up
                         // to 30.
-                        rating = ((1 - Vector2.Distance(new Vector2(0, 0), n.Position) / distance) * 50);
-                        rating += ((1 - Vector2.Distance(mOwnedNodes[0].Position, n.Position) / distance) * 30);
+                        rating = ((1 - Vector2.Distance(new Vector2(0, 0), n.Position) / mapDiagonal) * 50);
+                        rating += ((1 - Vector2.Distance(mOwnedNodes[0].Position, n.Position) / mapDiagonal) * 30);
                         if(n.Type == NodeType.Server)
                         {
                             rating += 5;
@@ -229,7 +229,7 @@ namespace Hackwork.GameObjects
                     playerBases.Add(b);
                 }
             }
-            bool enemyIsolated = false;
+            bool baseThreatened = false;
             // With only one base left, an enemy node next to it means the base is threatened, so
             // only half its viruses are sent.
             if (playerBases.Count == 1)
@@ -238,7 +238,7 @@ namespace Hackwork.GameObjects
                 {
                     if (n.Owner != -1 && n.Owner != mPlayerNumber)
                     {
-                        enemyIsolated = true;
+                        baseThreatened = true;
                     }
                 }
             }
@@ -261,7 +261,7 @@ namespace Hackwork.GameObjects
                         c.SelectVirusPercentage(1.0f);
                         if (playerBases.Count == 1)
                         {
-                            if (enemyIsolated)
+                            if (baseThreatened)
                             {
                                 c.SelectVirusPercentage(0.5f);
                             }

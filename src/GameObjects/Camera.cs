@@ -236,7 +236,7 @@ namespace Hackwork.GameObjects
             // Inverts height = zoom^1.3 + 5. A height below 5 gives the power of a negative base,
             // which is NaN. NaN fails both comparisons and is returned unchanged.
             float heightToZoom = (float)Math.Pow(height - 5, 1 / 1.3f);
-            if(heightToZoom < 00f)
+            if(heightToZoom < 0f)
             {
                 return 0f;
             }
@@ -380,15 +380,15 @@ namespace Hackwork.GameObjects
         /// </summary>
         public Vector2[] MinMaxVisibleCoordinates()
         {
-            Vector2[] mima = new Vector2[2];
-            mima[0] = new Vector2(float.MaxValue, float.MaxValue);
-            mima[1] = new Vector2(float.MinValue, float.MinValue);
+            Vector2[] minMax = new Vector2[2];
+            minMax[0] = new Vector2(float.MaxValue, float.MaxValue);
+            minMax[1] = new Vector2(float.MinValue, float.MinValue);
             for (int i = 0; i < 4; ++i)
             {
-                mima[0] = Vector2.Min(mima[0], VisibleCorners[i]);
-                mima[1] = Vector2.Max(mima[1], VisibleCorners[i]);
+                minMax[0] = Vector2.Min(minMax[0], VisibleCorners[i]);
+                minMax[1] = Vector2.Max(minMax[1], VisibleCorners[i]);
             }
-            return mima;
+            return minMax;
         }
 
         private void UpdateProjectionMatrix()
@@ -423,12 +423,12 @@ namespace Hackwork.GameObjects
             UpdateProjectionMatrix();
 
             //Update value of position
-            Vector2 posInpixels;
+            Vector2 virusPosition;
             switch (mCameraModus)
             {
                 case CameraModus.Followvirus:
-                    posInpixels = mVirusFollow == null ? Vector2.Zero : mVirusFollow.Position2D;
-                    SetLookPointInYPlane(posInpixels);
+                    virusPosition = mVirusFollow == null ? Vector2.Zero : mVirusFollow.Position2D;
+                    SetLookPointInYPlane(virusPosition);
                     break;
                 case CameraModus.CameraCruise:
                     if (mCameraCruise.IsActive())
@@ -530,11 +530,11 @@ namespace Hackwork.GameObjects
                     }
                     break;
                 case CameraModus.Followvirus:
-                    Vector2 posInpixels = mVirusFollow == null ? Vector2.Zero : mVirusFollow.Position2D;
+                    Vector2 virusPosition = mVirusFollow == null ? Vector2.Zero : mVirusFollow.Position2D;
                     // A new single-keyframe animation toward the unit is started on every input
                     // pass. This switches the mode to CameraCruise, so follow mode lasts only
                     // until that animation ends.
-                    AnimateTo(posInpixels, Vector2.Distance(mFrame.Position2D, posInpixels) * 10, -1);
+                    AnimateTo(virusPosition, Vector2.Distance(mFrame.Position2D, virusPosition) * 10, -1);
                         if (GameScreen.InputManager.IsKeyPressed(Keys.NumPad8) || GameScreen.InputManager.IsKeyPressed(Keys.Up))
                     {
                         Zoom(-1);

@@ -135,15 +135,15 @@ namespace Hackwork.GameObjects
 
         /// <summary>
         /// Creates a chain of new nodes joined by roads from 'from' to from.Position + offset and
-        /// returns the last one, which stands at that point. f is the spacing of the chain as a
-        /// share of MaxLinkLength: the offset is cut into equal steps of at most f * MaxLinkLength,
+        /// returns the last one, which stands at that point. spacing is the spacing of the chain as a
+        /// share of MaxLinkLength: the offset is cut into equal steps of at most spacing * MaxLinkLength,
         /// so the tutorials' 0.9 gives a slightly denser chain than level 3's 1. A chain point too
         /// close to another node is left out and the road runs on to the next one; the last node is
         /// always made.
         /// </summary>
-        public Node CreateNodePathTo(Node from, Vector2 offset, float f)
+        public Node CreateNodePathTo(Node from, Vector2 offset, float spacing)
         {
-            int count = Math.Max(1, (int)Math.Ceiling(offset.Length() / (f * MaxLinkLength)));
+            int count = Math.Max(1, (int)Math.Ceiling(offset.Length() / (spacing * MaxLinkLength)));
             Node last = from;
             for (int i = 1; i <= count; i++)
             {

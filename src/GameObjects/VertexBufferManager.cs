@@ -149,22 +149,22 @@ namespace Hackwork.GameObjects
         private Color GetNodeColor(HalfSeg node)
         {
             // Determine mutation factor
-            int mR = (int)(node.CostColor - 2.0f) * 50;
+            int r = (int)(node.CostColor - 2.0f) * 50;
             // Example: CostColor 3.0 and Intensity 1.0 give R = (3-2)*50 = 50, G = 127-30 = 97, B
             // = 255-90 = 165. The casts to int happen before multiplying, so fractional costs are
             // truncated.
-            int mG = 127 - (int)node.CostColor * 10;
-            int mB = 255 - (int)node.CostColor * 30;
+            int g = 127 - (int)node.CostColor * 10;
+            int b = 255 - (int)node.CostColor * 30;
 
             // Vary on intensity
-            mR = (int)(mR * node.Intensity);
-            mG = (int)(mG * node.Intensity);
-            mB = (int)(mB * node.Intensity);
+            r = (int)(r * node.Intensity);
+            g = (int)(g * node.Intensity);
+            b = (int)(b * node.Intensity);
 
             // Alpha is always 0. The line colour comes only from RGB.
-            int mA = 0;
+            int a = 0;
 
-            return new Color(mR, mG, mB, mA);
+            return new Color(r, g, b, a);
         }
         #endregion
 
@@ -196,16 +196,16 @@ namespace Hackwork.GameObjects
                 int i = iOffset / VBufferSize;
                 int j = iOffset % VBufferSize;
 
-                Color mNodeColor = GetNodeColor(node);
+                Color color = GetNodeColor(node);
 
                 // All geometry lies on the plane y = -0.1. Coords is the start point and Heading
                 // the end point of the line.
                 mVertices[i][j] = new VertexPositionColor(
-                    new Vector3((float)node.Coords.X, -1f / 10f, (float)node.Coords.Y),
-                    mNodeColor);
+                    new Vector3(node.Coords.X, -1f / 10f, node.Coords.Y),
+                    color);
                 mVertices[i][j + 1] = new VertexPositionColor(
-                    new Vector3((float)node.Heading.X, -1f / 10f, (float)node.Heading.Y),
-                    mNodeColor);
+                    new Vector3(node.Heading.X, -1f / 10f, node.Heading.Y),
+                    color);
 
                 iOffset += 2;
             }
@@ -331,19 +331,19 @@ namespace Hackwork.GameObjects
                 // Index from GetArc times 2 gives the first vertex of the segment. Example: index
                 // 40000 gives vertex 80000, which is buffer 1, slot 15000.
                 int i = GetArc(n) * 2;                                  // Position of vertex in the array.
-                int a = i / VBufferSize;                                // Index of the VertexBuffer the vertex resides in.
-                int b = i % VBufferSize;                                // Index of the vertex in its VertexBuffer.
-                Color c1 = GetNodeColor(n);                             // Color of the seg
+                int buffer = i / VBufferSize;                           // Index of the VertexBuffer the vertex resides in.
+                int slot = i % VBufferSize;                             // Index of the vertex in its VertexBuffer.
+                Color color = GetNodeColor(n);                          // Color of the seg
 
-                mVertices[a][b].Color = c1;                             // Change color in vertex arrays.
-                // Whichever vertex b is, j is its partner, so both ends of the line get the same
+                mVertices[buffer][slot].Color = color;                  // Change color in vertex arrays.
+                // Whichever end slot holds, j holds the other, so both ends of the line get the same
                 // colour.
-                int j = b % 2 == 0 ? b + 1 : b - 1;                     // There are always two vertices belonging to the same seg and they occupy consecutive
-                mVertices[a][j].Color = c1;                             // indices in the array.
+                int j = slot % 2 == 0 ? slot + 1 : slot - 1;            // There are always two vertices belonging to the same seg and they occupy consecutive
+                mVertices[buffer][j].Color = color;                     // indices in the array.
 
                 // Each buffer is uploaded at most once per flush, however many of its segments
                 // changed.
-                if (mDirtyBuffers.IndexOf(a) == -1) mDirtyBuffers.Add(a);
+                if (mDirtyBuffers.IndexOf(buffer) == -1) mDirtyBuffers.Add(buffer);
             }
 
             mChangeColorNodes.Clear();

@@ -227,7 +227,7 @@ namespace Hackwork.GameObjects
             if (IsDead)
                 return;
 
-            Vector2[] minMax = ((GameScreen)Screen).Camera.MinMaxVisibleCoordinates();
+            Vector2[] minMax = GameScreen.Camera.MinMaxVisibleCoordinates();
             // Viruses outside the camera's visible rectangle are culled.
             if (Position2D.X < minMax[0].X || Position2D.X > minMax[1].X || Position2D.Y < minMax[0].Y || Position2D.Y > minMax[1].Y)
                 return;
@@ -334,14 +334,14 @@ namespace Hackwork.GameObjects
                 tempFrame.Translation = new Vector3(mFrame.Translation.X, YOffset, mFrame.Translation.Z);
                 mFrameAnimation.AddKeyFrame(tempFrame, MoveTime(Vector3.Distance(mFrame.Translation, tempFrame.Translation)));
             }
-            Frame f2 = tempFrame.Clone();
+            Frame keyFrame = tempFrame.Clone();
             // Each keyframe gets an equal share of the total time. With a roundCount of zero the
             // loop adds no frames and the virus does not move.
             for (int i = 1; i <= roundCount; i++)
             {
-                f2.Translation = tempFrame.Translation + (new Vector3(target.X, YOffset, target.Y) - tempFrame.Translation) * ((float)i / (float)roundCount);
-                f2.RotateLocal(Vector3.UnitX, -1.0f * MathHelper.ToRadians(amountPerRound * 360.0f));
-                mFrameAnimation.AddKeyFrame(f2, 1.0f / roundCount * time);
+                keyFrame.Translation = tempFrame.Translation + (new Vector3(target.X, YOffset, target.Y) - tempFrame.Translation) * ((float)i / (float)roundCount);
+                keyFrame.RotateLocal(Vector3.UnitX, -1.0f * MathHelper.ToRadians(amountPerRound * 360.0f));
+                mFrameAnimation.AddKeyFrame(keyFrame, 1.0f / roundCount * time);
             }
             mFrameAnimation.Play(mFrame);
         }

@@ -266,7 +266,7 @@ namespace Hackwork.GameObjects
         {
             // When ignoreLast is set, the newest virus is left out because it rolls into place
             // itself.
-            float count = ignoreLast ? (VirusCount(os) - 1) : VirusCount(os);
+            int count = ignoreLast ? (VirusCount(os) - 1) : VirusCount(os);
             for (int i = 0; i < count; i++)
             {
                 mViruses[os][i].AnimateTo(VirusPosition(i, os), AnimationTime);
@@ -300,10 +300,10 @@ namespace Hackwork.GameObjects
             var level = position / VirusPerTower;
             // Height counts down from the top of the level: with 13 viruses, index 10 is on level
             // 1 with 13 - 10 = 3, so Y = 5, and index 12 gets Y = 1.
-            var asd = (level + 1)*VirusPerTower > virusCount ? (virusCount - position) : (level + 1)*VirusPerTower - position;
+            var stackHeight = (level + 1)*VirusPerTower > virusCount ? (virusCount - position) : (level + 1)*VirusPerTower - position;
             var levelVector = new Vector3(3f, 0f, 0f);
 
-            return new Vector3(mFrame.Position2D.X, asd * 2 - 1, mFrame.Position2D.Y) + level * levelVector + osPos;
+            return new Vector3(mFrame.Position2D.X, stackHeight * 2 - 1, mFrame.Position2D.Y) + level * levelVector + osPos;
         }
     }
 }
