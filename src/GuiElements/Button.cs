@@ -200,39 +200,39 @@ namespace Hackwork.GuiElements {
         }
 
         private void FitButtonSizeToText() {
-            SpriteFont label;
+            SpriteFont font;
             if (string.IsNullOrEmpty(Font)) {
-                label = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
+                font = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
             } else {
-                label = Screen.LoadOrGetContent<SpriteFont>(Font);
+                font = Screen.LoadOrGetContent<SpriteFont>(Font);
             }
-            Vector2 v = label.MeasureString(mLabel);
+            Vector2 textSize = font.MeasureString(mLabel);
             // Sizing uses the full FontScale on Fonts/Jura, while Draw renders Fonts/JuraBig at
             // FontScale / 4.
-            v *= FontScale;
+            textSize *= FontScale;
             if (Texture == string.Empty) {
-                Dimension = v;
+                Dimension = textSize;
             } else {
                 // With a texture, adds 10 pixels of padding on every side; for example a 100 by 20
                 // text becomes 120 by 40.
-                Dimension = v + new Vector2(TextPadding * 2, TextPadding * 2);
+                Dimension = textSize + new Vector2(TextPadding * 2, TextPadding * 2);
             }
         }
 
         public void PositionTextInMiddleOfButton() {
-            SpriteFont label;
+            SpriteFont font;
             if (string.IsNullOrEmpty(Font)) {
-                label = Screen.LoadOrGetContent<SpriteFont>("Fonts/JuraBig");
+                font = Screen.LoadOrGetContent<SpriteFont>("Fonts/JuraBig");
             } else {
-                label = Screen.LoadOrGetContent<SpriteFont>(Font);
+                font = Screen.LoadOrGetContent<SpriteFont>(Font);
             }
-            Vector2 v = label.MeasureString(mLabel);
+            Vector2 textSize = font.MeasureString(mLabel);
             // Measures at the same FontScale / 4 used in Draw, so the centered position matches
             // the rendered text.
-            v = v * FontScale / 4.0f;
+            textSize = textSize * FontScale / 4.0f;
             // Centering is relative to the button's top left; for example a 200 by 40 button with
             // 80 by 10 text gives an offset of (60, 15).
-            mTextPosition = Dimension / 2 - (v / 2);
+            mTextPosition = Dimension / 2 - (textSize / 2);
         }
 
         private void PositionText() {
@@ -246,25 +246,25 @@ namespace Hackwork.GuiElements {
         }
 
         public override void Draw() {
-            Texture2D angle = null;
+            Texture2D texture = null;
             // The hover texture only applies while hovered and hover is not ignored; otherwise the
             // normal texture is used, and with neither, only the text is drawn.
             if (TextureHovered != string.Empty && mIsHovered && !mIgnoreHover) {
-                angle = Screen.LoadOrGetContent<Texture2D>(TextureHovered);
+                texture = Screen.LoadOrGetContent<Texture2D>(TextureHovered);
             } else if (Texture != string.Empty) {
-                angle = Screen.LoadOrGetContent<Texture2D>(Texture);
+                texture = Screen.LoadOrGetContent<Texture2D>(Texture);
             }
 
-            SpriteFont label;
+            SpriteFont font;
             if (string.IsNullOrEmpty(Font)) {
-                label = Screen.LoadOrGetContent<SpriteFont>("Fonts/JuraBig");
+                font = Screen.LoadOrGetContent<SpriteFont>("Fonts/JuraBig");
             } else {
-                label = Screen.LoadOrGetContent<SpriteFont>(Font);
+                font = Screen.LoadOrGetContent<SpriteFont>(Font);
             }
 
-            if (angle != null) Hackwork.SpriteBatch.Draw(angle, new Rectangle((int)(Origin.X + Position.X), (int)(Origin.Y + Position.Y), (int)Dimension.X, (int)Dimension.Y),
+            if (texture != null) Hackwork.SpriteBatch.Draw(texture, new Rectangle((int)(Origin.X + Position.X), (int)(Origin.Y + Position.Y), (int)Dimension.X, (int)Dimension.Y),
                                               null, Color.White, 0, new Vector2(0, 0), SpriteEffects.None, 1.0f);
-            Hackwork.SpriteBatch.DrawString(label, Label, Position + Origin + TextPosition, TextColor, 0, new Vector2(0, 0),
+            Hackwork.SpriteBatch.DrawString(font, Label, Position + Origin + TextPosition, TextColor, 0, new Vector2(0, 0),
                                     FontScale / 4.0f, SpriteEffects.None, 0.99f);
 
             // The counter resets whenever the pointer leaves, so the tooltip reappears only after
@@ -278,7 +278,7 @@ namespace Hackwork.GuiElements {
                     MouseState state = Mouse.GetState();
                     // Draws the tooltip 15 pixels below the pointer.
                     tipPosition = new Vector2(state.X, Mouse.GetState().Y + 15);
-                    Hackwork.SpriteBatch.DrawString(label, Tooltip, tipPosition,
+                    Hackwork.SpriteBatch.DrawString(font, Tooltip, tipPosition,
                                            TextColor, 0, new Vector2(0, 0),
                                            0.25f, SpriteEffects.None, 0.1f);
                 }

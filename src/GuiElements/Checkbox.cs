@@ -34,22 +34,22 @@ namespace Hackwork.GuiElements {
             mLabel = label;
             mChecked = check;
             // Runs after label and state are set, because the size depends on the label text.
-            FitButtonSizeToText();
+            FitSizeToText();
         }
 
-        private void FitButtonSizeToText() {
-            SpriteFont label;
+        private void FitSizeToText() {
+            SpriteFont font;
             if (Font == "") {
-                label = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
+                font = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
             } else {
-                label = Screen.LoadOrGetContent<SpriteFont>(Font);
+                font = Screen.LoadOrGetContent<SpriteFont>(Font);
             }
-            Vector2 v = label.MeasureString(mLabel);
+            Vector2 size = font.MeasureString(mLabel);
             // Adds 22 pixels for the box drawn left of the label, and keeps the height at least 22
             // so the box fits on an empty or short label.
-            v.X = v.X + 22;
-            if (v.Y < 22) v.Y = 22;
-            Dimension = v;
+            size.X = size.X + 22;
+            if (size.Y < 22) size.Y = 22;
+            Dimension = size;
         }
 
         public bool Checked {
@@ -59,7 +59,7 @@ namespace Hackwork.GuiElements {
 
         public string Label {
             get { return mLabel; }
-            set { mLabel = value; FitButtonSizeToText(); }
+            set { mLabel = value; FitSizeToText(); }
         }
 
         private string Font {
@@ -100,10 +100,10 @@ namespace Hackwork.GuiElements {
 
             // Always draws with Fonts/Jura, so the text matches the font the size was measured
             // with only while Font stays empty.
-            SpriteFont label = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
+            SpriteFont font = Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura");
 
             Hackwork.SpriteBatch.Draw(check, Origin + Position, Color.White);
-            Hackwork.SpriteBatch.DrawString(label, mLabel, Origin + Position + new Vector2(22, 0), Color.White);
+            Hackwork.SpriteBatch.DrawString(font, mLabel, Origin + Position + new Vector2(22, 0), Color.White);
         }
 
         public override void UnloadContent() {

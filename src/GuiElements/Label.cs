@@ -41,10 +41,10 @@ namespace Hackwork.GuiElements
             this.mSpriteBatch = h.SpriteBatch;
         }
 
-        public Label(Hackwork h, Screen s, string label, string font, Color color, float scale)
+        public Label(Hackwork h, Screen s, string text, string font, Color color, float scale)
             : base(h, s)
         {
-            this.mText = label;
+            this.mText = text;
             mTextToWriteSlowly = String.Empty;
             this.mFont = font;
             this.Color = color;
@@ -147,37 +147,37 @@ namespace Hackwork.GuiElements
 
         private string BreakText(string text)
         {
-            string[] splitted = text.Split(new char[] { ' ' });
-            var processWords = new List<string>();
-            int idx = 0;
-            processWords.Add(String.Empty);
+            string[] words = text.Split(new char[] { ' ' });
+            var lines = new List<string>();
+            int lineIndex = 0;
+            lines.Add(String.Empty);
             var font = this.Font == "" ? this.Screen.LoadOrGetContent<SpriteFont>("Fonts/Jura") : this.Screen.LoadOrGetContent<SpriteFont>(this.Font);
 
             // Break the text as long, until the text fits into the welcomebox.
-            for (int i = 0; i < splitted.Length; i++)
+            for (int i = 0; i < words.Length; i++)
             {
                 // empty lines
-                if (processWords[idx] == "")
+                if (lines[lineIndex] == "")
                 {
                     // The first word on a line is always accepted, even when it alone is wider
                     // than the width, which stops the loop from never ending.
-                    processWords[idx] += splitted[i];
+                    lines[lineIndex] += words[i];
                     continue;
                 }
 
-                string word = processWords[idx] + " " + splitted[i];
-                float lenght = font.MeasureString(word).X * this.mScale;
+                string candidate = lines[lineIndex] + " " + words[i];
+                float width = font.MeasureString(candidate).X * this.mScale;
 
                 // write words in the same row.
-                if (lenght < this.Dimension.X)
+                if (width < this.Dimension.X)
                 {
-                    processWords[idx] = word;
+                    lines[lineIndex] = candidate;
                 }
                 else
                 {
                     // start writing in a new row.
-                    idx++;
-                    processWords.Add(String.Empty);
+                    lineIndex++;
+                    lines.Add(String.Empty);
                     // The same word is tried again on the new empty line.
                     i--;
                 }
@@ -185,10 +185,10 @@ namespace Hackwork.GuiElements
 
             string textOutput = String.Empty;
 
-            foreach (var v in processWords)
+            foreach (var line in lines)
             {
                 // Every line, including the last, ends in "\n".
-                textOutput += v + "\n";
+                textOutput += line + "\n";
             }
 
             return textOutput;

@@ -17,10 +17,10 @@ namespace Hackwork.GuiElements
         private bool mScrollActivated;
         private bool mDragging;
 
-        public Slider(Hackwork h, Screen s, int input)
+        public Slider(Hackwork h, Screen s, int initialValue)
             : base(h, s)
         {
-            mValue = input;
+            mValue = initialValue;
             Dimension = new Vector2(300, 40);
             s.InputManager.AddMouseReceiver(this, InputManager.Priority.PriorityHigh);
             mScrollActivated = false;
@@ -59,15 +59,15 @@ namespace Hackwork.GuiElements
 
         public override void Draw()
         {
-            var EmptySlider = Screen.LoadOrGetContent<Texture2D>("Textures/Balken");
-            var SliderBar = Screen.LoadOrGetContent<Texture2D>("Textures/Slider");
+            var trackTexture = Screen.LoadOrGetContent<Texture2D>("Textures/Balken");
+            var knobTexture = Screen.LoadOrGetContent<Texture2D>("Textures/Slider");
 
-            int position = (int)(Position.X + ((Dimension.X-15) / 100 * mValue));
-            Rectangle SliderRectangle = new Rectangle((int)Origin.X + position, (int)Origin.Y + (int)Position.Y, 15, (int)Dimension.Y);
-            Rectangle CompleteArea = new Rectangle((int)Origin.X + (int)Position.X, (int)Origin.Y + (int)Position.Y, (int)Dimension.X, (int)Dimension.Y);
+            int knobX = (int)(Position.X + ((Dimension.X-15) / 100 * mValue));
+            Rectangle knobRectangle = new Rectangle((int)Origin.X + knobX, (int)Origin.Y + (int)Position.Y, 15, (int)Dimension.Y);
+            Rectangle trackRectangle = new Rectangle((int)Origin.X + (int)Position.X, (int)Origin.Y + (int)Position.Y, (int)Dimension.X, (int)Dimension.Y);
 
-            Hackwork.SpriteBatch.Draw(EmptySlider, CompleteArea, Color.White);
-            Hackwork.SpriteBatch.Draw(SliderBar, SliderRectangle, Color.White);
+            Hackwork.SpriteBatch.Draw(trackTexture, trackRectangle, Color.White);
+            Hackwork.SpriteBatch.Draw(knobTexture, knobRectangle, Color.White);
         }
 
         public override void UnloadContent()

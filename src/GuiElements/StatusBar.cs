@@ -146,10 +146,10 @@ namespace Hackwork.GuiElements
 
         public override void Update()
         {
-            int x = this.Hackwork.GraphicsDevice.Viewport.Width;
+            int viewportWidth = this.Hackwork.GraphicsDevice.Viewport.Width;
             // The bar is centred in the viewport. For example, a 1280-wide viewport and an
             // 800-wide bar give a start at x=240 and a middle at x=640.
-            Vector2 tmpStartPosition = new Vector2((x / 2f) - (this.Dimension.X / 2), 0);
+            Vector2 tmpStartPosition = new Vector2((viewportWidth / 2f) - (this.Dimension.X / 2), 0);
             Vector2 tmpEndPosition = tmpStartPosition + new Vector2(this.Dimension.X, 0);
             Vector2 middle = (tmpStartPosition + tmpEndPosition) / 2;
 
@@ -157,7 +157,7 @@ namespace Hackwork.GuiElements
             {
                 // In fit mode the width follows the viewport each frame, so the bar also tracks
                 // window resizes.
-                this.Dimension = new Vector2(x, this.Dimension.Y);
+                this.Dimension = new Vector2(viewportWidth, this.Dimension.Y);
             }
 
             this.CenterXPosition();
@@ -277,9 +277,9 @@ namespace Hackwork.GuiElements
         {
             // Swallows every mouse event over the bar so clicks there do not reach the game world
             // beneath.
-            var position = new Rectangle((int)Position.X, (int)Position.Y, (int)Dimension.X, (int)Dimension.Y);
+            var bounds = new Rectangle((int)Position.X, (int)Position.Y, (int)Dimension.X, (int)Dimension.Y);
 
-            if (position.Contains(s.X, s.Y))
+            if (bounds.Contains(s.X, s.Y))
             {
                 return true;
             }
