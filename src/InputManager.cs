@@ -215,7 +215,7 @@ namespace Hackwork {
                 );
 
                 // Go through all receiver in current layer
-                bool handled = true;
+                bool continueToNextLayer = true;
                 for (int j = 0; j < sortList.Count; ++j) {
 
                     // Filter event type
@@ -251,13 +251,13 @@ namespace Hackwork {
                     // Returning true stops delivery to the remaining receivers, including those in
                     // later layers.
                     if (recHandled) {
-                        handled = false;
+                        continueToNextLayer = false;
                         break;
                     }
                 }
 
                 // If a receiver handled input, stop
-                if (!handled)
+                if (!continueToNextLayer)
                     break;
             }
 
