@@ -36,11 +36,11 @@ namespace Hackwork.Screens
 
             GameStats stats = GameStats.Read(null, GameStats.GetDefaultPath());
 
-            foreach (var instance in GameStats.sAchievementContent)
+            foreach (var entry in GameStats.sAchievementContent)
             {
-                var toolTip = GameStats.CreateAchievementToolTip(instance.Item1, Hackwork, this);
+                var toolTip = GameStats.CreateAchievementToolTip(entry.Item1, Hackwork, this);
                 // Achievements not yet done get a gray border and never flicker.
-                toolTip.BorderColor = stats.AchievementsDone.Contains(instance.Item1) ? Color.White : Color.Gray;
+                toolTip.BorderColor = stats.AchievementsDone.Contains(entry.Item1) ? Color.White : Color.Gray;
                 if (toolTip.BorderColor != Color.White)
                     toolTip.Flicker = false;
                 Table content = (Table)toolTip.Label;

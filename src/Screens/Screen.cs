@@ -224,13 +224,13 @@ namespace Hackwork.Screens
 		/// </summary>
 		protected void AlphablendScreenBelow()
 		{
-			int Width, Height;
-			Width = Hackwork.GraphicsDevice.Viewport.Width;
-			Height = Hackwork.GraphicsDevice.Viewport.Height;
+			int width, height;
+			width = Hackwork.GraphicsDevice.Viewport.Width;
+			height = Hackwork.GraphicsDevice.Viewport.Height;
 
 			Hackwork.SpriteBatch.Draw(
 				LoadOrGetContent<Texture2D>("Textures/WhitePixel"),
-				new Rectangle(0, 0, Width, Height),
+				new Rectangle(0, 0, width, height),
 				new Color(0.0f, 0.0f, 0.0f, 0.63f));
 		}
 
@@ -240,13 +240,13 @@ namespace Hackwork.Screens
 		protected void DrawLoadingScreen()
 		{
 			Texture2D loadingTexture = LoadOrGetContent<Texture2D>("Textures/LoadingScreen");
-			int Width , Height;
-			Width = Hackwork.GraphicsDevice.Viewport.Width;
-			Height = Hackwork.GraphicsDevice.Viewport.Height;
+			int width, height;
+			width = Hackwork.GraphicsDevice.Viewport.Width;
+			height = Hackwork.GraphicsDevice.Viewport.Height;
 
 			Hackwork.SpriteBatch.Draw(
 				loadingTexture,
-				new Rectangle(0, 0, Width, Height),
+				new Rectangle(0, 0, width, height),
 				Color.White);
 		}
 
@@ -255,16 +255,16 @@ namespace Hackwork.Screens
 		/// </summary>
 		protected void DrawHackworkLogo()
 		{
-			int Width, Height;
+			int width, height;
 			Viewport view = Hackwork.GraphicsDevice.Viewport;
-			Width = view.Width;
-			Height = Hackwork.GraphicsDevice.Viewport.Height;
+			width = view.Width;
+			height = Hackwork.GraphicsDevice.Viewport.Height;
 
 			Texture2D logoTexture = LoadOrGetContent<Texture2D>("Textures/Logo2");
 
 			Hackwork.SpriteBatch.Draw(
 				logoTexture,
-				new Rectangle(Width - 500, Height - 450, 500, 450),
+				new Rectangle(width - 500, height - 450, 500, 450),
 				Color.White);
 
 		}
@@ -282,8 +282,8 @@ namespace Hackwork.Screens
 		/// </summary>
 		private protected void DrawButtonColumn(List<Button> buttons)
 		{
-			int Width = Hackwork.GraphicsDevice.Viewport.Width;
-			int Height = Hackwork.GraphicsDevice.Viewport.Height;
+			int width = Hackwork.GraphicsDevice.Viewport.Width;
+			int height = Hackwork.GraphicsDevice.Viewport.Height;
 
 			Button before = null;
 			foreach (Button b in buttons)
@@ -292,12 +292,12 @@ namespace Hackwork.Screens
 				{
 					// The first button is raised by half the stack height, about centring the
 					// column vertically.
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, Height / 2.0f - buttons.Count * (b.Dimension.Y / 2));
+					b.Position = new Vector2(width / 2.0f - b.Dimension.X / 2, height / 2.0f - buttons.Count * (b.Dimension.Y / 2));
 				}
 				else
 				{
 					// Each following button sits directly under the previous one with no gap.
-					b.Position = new Vector2(Width / 2.0f - b.Dimension.X / 2, before.Position.Y + before.Dimension.Y);
+					b.Position = new Vector2(width / 2.0f - b.Dimension.X / 2, before.Position.Y + before.Dimension.Y);
 				}
 
 				b.Draw();

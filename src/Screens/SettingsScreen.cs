@@ -20,7 +20,7 @@ namespace Hackwork.Screens
         Checkbox mFullscreenCheckbox;
         Checkbox mMusicCheckbox;
         Checkbox mSoundeffectCheckbox;
-        Checkbox mPrivacyMode;
+        Checkbox mPrivacyModeCheckbox;
         List<string> mSupportedResolutions = new List<string>();
         List<Checkbox> mResolutions;
 
@@ -47,7 +47,7 @@ namespace Hackwork.Screens
             mFullscreenCheckbox = new Checkbox(h, this, "", Hackwork.GameSettings.mFullscreenMode);
             mMusicCheckbox = new Checkbox(h, this, "on", Hackwork.GameSettings.mBackgroundMusicVolume > 0);
             mSoundeffectCheckbox = new Checkbox(h, this, "on", Hackwork.GameSettings.mSoundEffectsVolume > 0);
-            mPrivacyMode = new Checkbox(h, this, "", Hackwork.GameSettings.mPrivacyMode);
+            mPrivacyModeCheckbox = new Checkbox(h, this, "", Hackwork.GameSettings.mPrivacyMode);
 
             // Only modes of at least 1024x600 are offered, and each width/height pair is listed
             // once, since the adapter can report the same size several times in different formats.
@@ -55,9 +55,9 @@ namespace Hackwork.Screens
             {
                 if (mode.Width >= 1024 && mode.Height >= 600)
                 {
-                    var modeIS = mode.Width + "x" + mode.Height;
+                    var modeName = mode.Width + "x" + mode.Height;
 
-                    if (!mSupportedResolutions.Contains(modeIS))
+                    if (!mSupportedResolutions.Contains(modeName))
                     {
                         mSupportedResolutions.Add(mode.Width + "x" + mode.Height);
                     }
@@ -66,11 +66,11 @@ namespace Hackwork.Screens
 
             foreach (String resolution in mSupportedResolutions)
             {
-                var resolutionS = resolution.Split('x');
+                var widthAndHeight = resolution.Split('x');
 
                 // A resolution starts checked only when it equals the stored screen size exactly.
-                mResolutions.Add(new Checkbox(h, this, resolution, (Hackwork.GameSettings.mScreenWidth == Int32.Parse(resolutionS[0])) &&
-                    (Hackwork.GameSettings.mScreenHeight == Int32.Parse(resolutionS[1]))));
+                mResolutions.Add(new Checkbox(h, this, resolution, (Hackwork.GameSettings.mScreenWidth == Int32.Parse(widthAndHeight[0])) &&
+                    (Hackwork.GameSettings.mScreenHeight == Int32.Parse(widthAndHeight[1]))));
             }
 
             mGoBack = new Button(Hackwork, this, "Back", new Vector2(600f, 500f), "Textures/MenuButton",
@@ -112,7 +112,7 @@ namespace Hackwork.Screens
             mSettingTable.SetValueAt(1, 4, mFullscreenCheckbox);
 
             mSettingTable.SetValueAt(0, 5, "Privacy Mode (Hostnames)");
-            mSettingTable.SetValueAt(1, 5, mPrivacyMode);
+            mSettingTable.SetValueAt(1, 5, mPrivacyModeCheckbox);
 
             mSettingTable.YCellspacing = 30;
             mSettingTable.XCellspacing = 50;
@@ -123,7 +123,7 @@ namespace Hackwork.Screens
             // The resolution table exists only while fullscreen is on.
             if (mFullscreenCheckbox.Checked)
             {
-                DrawResolutionTable();
+                ShowResolutionTable();
             }
 
             InputManager.AddKeyboardReceiver(this);
@@ -173,10 +173,10 @@ namespace Hackwork.Screens
         /// </summary>
         void ApplyAllSettings()
         {
-            Hackwork.GameSettings.mBackgroundMusicVolume = (int)mMusicSlider.Value;
+            Hackwork.GameSettings.mBackgroundMusicVolume = mMusicSlider.Value;
             Hackwork.SoundManager.SetMusicVolume(mMusicSlider.Value / 100f);
 
-            Hackwork.GameSettings.mSoundEffectsVolume = (int)mSoundeffectSlider.Value;
+            Hackwork.GameSettings.mSoundEffectsVolume = mSoundeffectSlider.Value;
             Hackwork.SoundManager.SetSoundeffectVolume(mSoundeffectSlider.Value / 100f);
 
             // Inverse of InitElements: slider 50 gives 50 * 0.01 * 3.5 + 0.5 = 2.25.
@@ -184,7 +184,7 @@ namespace Hackwork.Screens
 
             Hackwork.GameSettings.mCameraScroolSpeedFactor = mScrollSpeedSlider.Value * .01f * 1.5f + .5f;
 
-            Hackwork.GameSettings.mPrivacyMode = mPrivacyMode.Checked;
+            Hackwork.GameSettings.mPrivacyMode = mPrivacyModeCheckbox.Checked;
 
             if (mFullscreenCheckbox.Changed)
             {
@@ -201,11 +201,11 @@ namespace Hackwork.Screens
                     {
                         res.Checked = false;
                     }
-                    DrawResolutionTable();
+                    ShowResolutionTable();
                 }
                 else
                 {
-                    DeleteResolutionTable();
+                    HideResolutionTable();
                     ReturnToStandardMode();
                 }
             }
@@ -362,7 +362,7 @@ namespace Hackwork.Screens
             }
         }
 
-        private void DrawResolutionTable()
+        private void ShowResolutionTable()
         {
             mResolutionTable = new Table(Hackwork, this);
             mSettingTable.SetValueAt(0, 7, "Resolution");
@@ -376,7 +376,7 @@ namespace Hackwork.Screens
             }
         }
 
-        private void DeleteResolutionTable()
+        private void HideResolutionTable()
         {
             // Replaces the table with a blank one rather than removing row 7 from the settings
             // table.

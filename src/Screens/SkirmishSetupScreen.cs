@@ -13,7 +13,7 @@ namespace Hackwork.Screens
         /// <summary>
         /// Counts the human row too, so at most seven AI opponents.
         /// </summary>
-        private static int sMaxAiCount = 8;
+        private static int sMaxPlayerCount = 8;
 
         private List<Checkbox> mAiHardBtn;
         private List<Checkbox> mAiMediumBtn;
@@ -224,17 +224,17 @@ namespace Hackwork.Screens
             {
                 if (mColors[i].Changed)
                 {
-                    int goodColorIndex = mColors[i].ColorIndex;
+                    int chosenColorIndex = mColors[i].ColorIndex;
                     // Cleared first so this picker's own colour is not counted as taken, letting
                     // it keep or move past its chosen colour.
                     mColors[i].ColorIndex = -1;
-                    mColors[i].ColorIndex = GetNextFreeColor(goodColorIndex);
+                    mColors[i].ColorIndex = GetNextFreeColor(chosenColorIndex);
                 }
             }
 
             if (mAddPlayerBtn.WasClickedOnce)
             {
-                if (mAiHardBtn.Count < sMaxAiCount)
+                if (mAiHardBtn.Count < sMaxPlayerCount)
                 {
                     AddPlayer();
                 }

@@ -93,16 +93,16 @@ namespace Hackwork.Screens
             // Pwnage needs exactly seven Ais, and every one of them must be AiHard.
             if (playerWon && game.Ais.Count == 7)
             {
-                bool cont = true;
-                // The loop does not stop at the first non-hard Ai. Any single one clears cont.
-                foreach (Ai i in game.Ais)
+                bool allHard = true;
+                // The loop does not stop at the first non-hard Ai. Any single one clears allHard.
+                foreach (Ai ai in game.Ais)
                 {
-                    if (i.Level != AiLevel.AiHard)
+                    if (ai.Level != AiLevel.AiHard)
                     {
-                        cont = false;
+                        allHard = false;
                     }
                 }
-                if (cont)
+                if (allHard)
                 {
                     game.AchievementReached(Achievement.Pwnage);
                 }
