@@ -10,7 +10,7 @@ using Hackwork.Screens;
 namespace Hackwork
 {
     /// <summary>
-    /// This is the mAin class of the game. It is used to initialize and wrap up most other operations.
+    /// This is the main class of the game. It is used to initialize and wrap up most other operations.
     /// </summary>
     public sealed class Hackwork : Game
     {
@@ -35,7 +35,7 @@ namespace Hackwork
         private ScreenManager mScreenManager;
 
         /// <summary>
-        /// SoundManagers ojects are used to manage and play mAin background music and sound effects.
+        /// SoundManagers ojects are used to manage and play main background music and sound effects.
         /// </summary>
         private SoundManager mSoundManager;
 
@@ -165,7 +165,7 @@ namespace Hackwork
 
         /// <summary>
         /// LoadContent will be called once per game.
-        /// This method is used to load content/datafiles into RAM than can only be used by the mAin thread.
+        /// This method is used to load content/datafiles into RAM than can only be used by the main thread.
         /// </summary>
         #region Overrides
         protected override void LoadContent()
@@ -252,7 +252,7 @@ namespace Hackwork
         #endregion
 
         /// <summary>
-        /// OnExitung is called when the mAin-loop terminates.
+        /// OnExitung is called when the main-loop terminates.
         /// Set Screenheight and -width to last value.
         /// </summary>
         #region OnExiting-----------------------------
@@ -293,10 +293,9 @@ namespace Hackwork
 
             if (BenchmarkMode)
             {
-                var t = gameTime.TotalGameTime;
                 // After 30 seconds the average over the whole run is printed. Example: 1800 frames
                 // in 30.0 s gives 60. Exit code 0 marks success.
-                if (t.TotalSeconds > 30)
+                if (gameTime.TotalGameTime.TotalSeconds > 30)
                 {
                     Console.WriteLine("average FPS: " + (mTotalFrameCount / gameTime.TotalGameTime.TotalSeconds).ToString(System.Globalization.CultureInfo.InvariantCulture));
                     Environment.Exit(0);

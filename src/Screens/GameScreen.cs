@@ -81,7 +81,7 @@ namespace Hackwork.Screens
             mPlayerColors.Add(Color.Blue);
             ToolTips = new List<ToolTip>();
             Achievements = new List<Pair<ToolTip, int>>();
-            mGameScreenVersion = "0.1.7";
+            mGameScreenVersion = Hackwork.GameVersion;
         }
 
         public GameScreen(Hackwork h, List<AiLevel> ais, List<Color> playerColors, float mapSize)
@@ -98,18 +98,18 @@ namespace Hackwork.Screens
             mPlayerColors = playerColors;
             ToolTips = new List<ToolTip>();
             Achievements = new List<Pair<ToolTip, int>>();
-            mGameScreenVersion = "0.1.7";
+            mGameScreenVersion = Hackwork.GameVersion;
         }
 
         public BoundingBox LoadOrGetBoundingBox(string name)
         {
             if (!mBoundingBoxes.ContainsKey(name))
             {
-                var myModel = LoadOrGetContent<Model>(name);
+                var model = LoadOrGetContent<Model>(name);
                 Vector3 modelMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
                 Vector3 modelMax = new Vector3(float.MinValue, float.MinValue, float.MinValue);
 
-                foreach (ModelMesh mesh in myModel.Meshes)
+                foreach (ModelMesh mesh in model.Meshes)
                 {
                     Vector3 meshMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
                     Vector3 meshMax = new Vector3(float.MinValue, float.MinValue, float.MinValue);
@@ -185,8 +185,7 @@ namespace Hackwork.Screens
 
             if (playAnimation)
             {
-                string picture = s.Image;
-                mSkillGetImage = new ImageBox(Hackwork, this, picture);
+                mSkillGetImage = new ImageBox(Hackwork, this, s.Image);
                 mSkillGetImage.Dimension = new Vector2(300, 300);
                 mSkillGetImage.Center();
                 mSkillGetImage.Alpha = 0.5f;
@@ -255,7 +254,7 @@ namespace Hackwork.Screens
            LoadOrGetContent<Model>("Models/virus_apple");
         }
 
-        private void LoadContent2()
+        private void LoadContentAfterFirstDraw()
         {
             PreloadAssets();
 
@@ -282,12 +281,12 @@ namespace Hackwork.Screens
             mPlayerBases = new List<Node>();
             mGameStats.ResetSingleGameStats(1 + mAis.Count);
 
-            int startnode = new Random().Next(0, mAis.Count + 1);
+            int startSlot = new Random().Next(0, mAis.Count + 1);
             double angle = 2 * Math.PI / (mAis.Count + 1);
             for (int i = 0; i < mAis.Count + 1; i++)
             {
-                int nodeid = (i + startnode) % (mAis.Count + 1);
-                Vector2 direction = Vector2.Normalize(new Vector2((float)Math.Cos(angle * nodeid), (float)Math.Sin(angle * nodeid)));
+                int slot = (i + startSlot) % (mAis.Count + 1);
+                Vector2 direction = Vector2.Normalize(new Vector2((float)Math.Cos(angle * slot), (float)Math.Sin(angle * slot)));
                 direction = direction * mMapSize;
                 mPlayerBases.Add(mGraph.AddInitialNode(i, direction));
             }
@@ -331,9 +330,9 @@ namespace Hackwork.Screens
         {
             if (!mLoadContentCalled && mDrawRound >= 1)
             {
-                // we want to call LoadContent2() after the first Draw call.
+                // we want to call LoadContentAfterFirstDraw() after the first Draw call.
                 // this way we get a nicer transition where we first see the background image.
-                LoadContent2();
+                LoadContentAfterFirstDraw();
                 mLoadContentCalled = true;
                 return;
             }
@@ -344,35 +343,35 @@ namespace Hackwork.Screens
 
             if (Achievements.Count > 0)
             {
-                Pair<ToolTip, int> a = Achievements[0];
-                if (a.Second == 0)
+                Pair<ToolTip, int> popup = Achievements[0];
+                if (popup.Second == 0)
                 {
-                    a.First.MoveToBottomCenter();
-                    Vector2 oldPos = a.First.Position;
-                    a.First.Position = a.First.Position + new Vector2(0, a.First.Dimension.Y);
-                    a.First.AddAnimation(a.First.Position, oldPos, a.First.Dimension, a.First.Dimension, 1000);
-                    Achievements[0] = new Pair<ToolTip, int>(a.First, 1);
+                    popup.First.MoveToBottomCenter();
+                    Vector2 oldPos = popup.First.Position;
+                    popup.First.Position = popup.First.Position + new Vector2(0, popup.First.Dimension.Y);
+                    popup.First.AddAnimation(popup.First.Position, oldPos, popup.First.Dimension, popup.First.Dimension, 1000);
+                    Achievements[0] = new Pair<ToolTip, int>(popup.First, 1);
                 }
-                else if (a.Second == 1)
+                else if (popup.Second == 1)
                 {
-                    if (!a.First.IsAnimationActive())
+                    if (!popup.First.IsAnimationActive())
                     {
-                        a.First.AddAnimation(a.First.Position, a.First.Position, a.First.Dimension, a.First.Dimension, 10000);
-                        Achievements[0] = new Pair<ToolTip, int>(a.First, 2);
+                        popup.First.AddAnimation(popup.First.Position, popup.First.Position, popup.First.Dimension, popup.First.Dimension, 10000);
+                        Achievements[0] = new Pair<ToolTip, int>(popup.First, 2);
                     }
                 }
-                else if (a.Second == 2)
+                else if (popup.Second == 2)
                 {
-                    if (!a.First.IsAnimationActive())
+                    if (!popup.First.IsAnimationActive())
                     {
-                        Vector2 newPos = a.First.Position + new Vector2(0, a.First.Dimension.Y);
-                        a.First.AddAnimation(a.First.Position, newPos, a.First.Dimension, a.First.Dimension, 1000);
-                        Achievements[0] = new Pair<ToolTip, int>(a.First, 3);
+                        Vector2 newPos = popup.First.Position + new Vector2(0, popup.First.Dimension.Y);
+                        popup.First.AddAnimation(popup.First.Position, newPos, popup.First.Dimension, popup.First.Dimension, 1000);
+                        Achievements[0] = new Pair<ToolTip, int>(popup.First, 3);
                     }
                 }
-                else if (a.Second == 3)
+                else if (popup.Second == 3)
                 {
-                    if (!a.First.IsAnimationActive())
+                    if (!popup.First.IsAnimationActive())
                     {
                         Achievements[0].First.UnloadContent();
                         Achievements.RemoveAt(0);
@@ -579,7 +578,7 @@ namespace Hackwork.Screens
         protected override bool Unserialized(Hackwork h)
         {
             base.Unserialized(h);
-            if (mGameScreenVersion == null || mGameScreenVersion != "0.1.7")
+            if (mGameScreenVersion == null || mGameScreenVersion != Hackwork.GameVersion)
                 return false;
 
             try
